@@ -1,0 +1,29 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Import
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            string importType = string.Empty;
+
+            if(args.Length > 0)
+                importType = string.Join(" ", args);
+            
+            var frmImport = new frmImport();
+            frmImport.Tag = importType;
+
+            Application.Run(frmImport);
+        }
+    }
+}
