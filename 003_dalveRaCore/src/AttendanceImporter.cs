@@ -1,6 +1,4 @@
-using dalveRa.Core.AttDataSetTableAdapters;
 using dalveRa.Core.HikVision;
-using dalveRa.Core.PostgreHelper;
 using dalveRa.Core.Webservice;
 using Newtonsoft.Json;
 using Npgsql;
@@ -30,7 +28,7 @@ namespace dalveRa.Core
         public static extern int FK_LoadGeneralLogData(int nHandleIndex, long nReadMark);
 
         [DllImport("C:\\Windows\\System32\\FK623Attend.dll")]
-        public static extern int FK_GetGeneralLogData(int nHandleIndex, ref int pnEnrollNumber, ref int pnVerifyMode, ref int pnInOutMode, ref DateTime pnDateTime);
+        public static extern int FK_GetGeneralLogData(int nHandleIndex, ref int pnEnrollNumber, ref int pnVerifyMode, ref int pnInOutMode, out DateTime pnDateTime);
 
         [DllImport("C:\\Windows\\System32\\FK623Attend.dll")]
         public static extern void FK_DisConnect(long nHandleIndex);
@@ -77,6 +75,8 @@ namespace dalveRa.Core
 
 
         public static string Message = "";
+
+        public static string ImportRecords = string.Empty;
 
         public AttendanceImporter(DBConnector dbConnector)
         {
@@ -127,7 +127,7 @@ namespace dalveRa.Core
                     {
                         Thread.Sleep(1000);
 
-                        string bulkInsertCommandString = "INTO EMP_ATT_TEMP(REORDID,EMPLOYEEENROLLNUMBER,COMMNUMBER,COMMMODE,SIGNINDATE,SIGNINTIME,UPDATESTATUS,BranchID,IpAddress) VALUES ('{0}','{1}','{2}','{3}','{4}')";
+                        string bulkInsertCommandString = "INTO EMP_ATT_TEMP(EMP_CD,ATT_DATE,ATT_TIME,IpAddress,ATT_FLAG) VALUES ('{0}','{1}','{2}','{3}','{4}')";
 
                         string INSERTALL = string.Empty;
                         int counterLimitation = 0;
@@ -298,7 +298,7 @@ namespace dalveRa.Core
                 {
                     Thread.Sleep(50);
                     INSERTALL += string.Format(bulkInsertCommandString, item.EnrollNumber, item.VerifyMode, item.InOutMode, item.SignInDateTime.ToString("MM/dd/yyyy"),
-                           item.SignInDateTime.ToString("HH:mm:ss"), string.IsNullOrEmpty(item.BranchId) ? "0" : item.BranchId, item.IpAddress);
+                           item.SignInDateTime.ToString("HH:mm:ss"), item.BranchId, item.IpAddress);
 
                     if (counterLimitation == 29)
                     {
@@ -467,7 +467,7 @@ namespace dalveRa.Core
                 for (int i = 0; i < IpAddress.Count; i++)
                 {
 
-                    axCZKEM1 = (zkemkeeper.CZKEM)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00853A19-BD51-419B-9269-2DABE57EB61F")));
+                    axCZKEM1 = new CZKEM();
                     System.Windows.Forms.Timer AlarmTimer = new System.Windows.Forms.Timer();
                     HikVision.Device dev = new HikVision.Device();
                     counter = 0;
@@ -564,7 +564,7 @@ namespace dalveRa.Core
                             struDeviceInfo.strPassword = IpAddress[i].DevicePassword;
                             struDeviceInfo.strDeviceIP = IpAddress[i].IPAddress;
                             struDeviceInfo.strHttpPort = nTCPPort.ToString();
-                            this.bconn = HikVision.Security.Login(struDeviceInfo).Status;
+                            this.bconn = Security.Login(struDeviceInfo).Status;
                         }
                         else if (IpAddress[i].DeviceType.ToLower() == "hikvision att")
                         {
@@ -632,7 +632,7 @@ namespace dalveRa.Core
                             int nVerifyMode = 0;                            
                             int nInOutMode = 0;
                             DateTime pnDateTime = DateTime.Now.Date;
-                            while (FK_GetGeneralLogData(iRes, ref nEnrollNumber, ref nVerifyMode, ref nInOutMode,ref pnDateTime) == 1)
+                            while (FK_GetGeneralLogData(iRes, ref nEnrollNumber, ref nVerifyMode, ref nInOutMode,out pnDateTime) == 1)
                             {
                                 try
                                 {

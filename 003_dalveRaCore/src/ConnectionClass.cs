@@ -29,6 +29,8 @@ namespace dalveRa.Core
 
         public string IsOnline { get; set; }
 
+        public string ImportRecords { get; set; }
+
         public string IsCodeVerified { get; set; }
 
         public string CompanyName { get; set; }

@@ -67,9 +67,11 @@ namespace dalveRa.Core
                     for (int i = 0; i < dbConnector.IpAddress.Count; i++)
                     {
                         writer.WriteStartElement("IPAddressDetails");
+                        writer.WriteElementString("IPAddress", security.Encrypt(dbConnector.IpAddress[i].IPAddress));
                         writer.WriteElementString("DeviceType", security.Encrypt(dbConnector.DeviceType[i]));
                         writer.WriteElementString("BranchId", security.Encrypt(dbConnector.BranchId[i].ToString()));
                         writer.WriteElementString("Port", security.Encrypt(dbConnector.DevicePort[i].ToString()));
+                        writer.WriteElementString("BranchName", security.Encrypt(dbConnector.BranchName[i]));
                         writer.WriteEndElement();
                     }
 
@@ -118,8 +120,25 @@ namespace dalveRa.Core
                 try
                 {
                     xmlDoc.Load(xmlLocation);
-                    dbConnector.IsCodeVerified = security.Decrypt(xmlDoc["Company"].Attributes["IsCodeVerified"].Value);
-                    dbConnector.CompanyName = security.Decrypt((xmlDoc["Company"].Attributes["CompanyName"].Value));
+                    XmlElement company = xmlDoc["Company"];
+                    dbConnector.IsCodeVerified = company.HasAttribute("IsCodeVerified") ? security.Decrypt(company.Attributes["IsCodeVerified"].Value) : "";
+                    dbConnector.CompanyName = company.HasAttribute("CompanyName") ? security.Decrypt(company.Attributes["CompanyName"].Value) : "";
+                    dbConnector.Interval = company.HasAttribute("Interval") ? security.Decrypt(company.Attributes["Interval"].Value) : "";
+                    dbConnector.ComputerName = company.HasAttribute("ComputerName") ? security.Decrypt(company.Attributes["ComputerName"].Value) : "";
+                    dbConnector.UserId = company.HasAttribute("UserId") ? security.Decrypt(company.Attributes["UserId"].Value) : "";
+                    dbConnector.Password = company.HasAttribute("Password") ? security.Decrypt(company.Attributes["Password"].Value) : "";
+                    dbConnector.DatabaseProvider = company.HasAttribute("DatabaseProvider") ? security.Decrypt(company.Attributes["DatabaseProvider"].Value) : "";
+                    dbConnector.DatabasePort = company.HasAttribute("DatabasePort") ? Convert.ToInt32(security.Decrypt(company.Attributes["DatabasePort"].Value)) : 0;
+                    dbConnector.Database = company.HasAttribute("Database") ? security.Decrypt(company.Attributes["Database"].Value) : "";
+                    dbConnector.IsOnline = company.HasAttribute("IsOnline") ? security.Decrypt(company.Attributes["IsOnline"].Value) : "";
+                    foreach (XmlNode device in company.GetElementsByTagName("IPAddressDetails"))
+                    {
+                        dbConnector.IpAddress.Add(new DeviceIpAddress { IPAddress = security.Decrypt(device["IPAddress"].InnerText), DeviceType = security.Decrypt(device["DeviceType"].InnerText), Port = security.Decrypt(device["Port"].InnerText) });
+                        dbConnector.DeviceType.Add(security.Decrypt(device["DeviceType"].InnerText));
+                        dbConnector.BranchId.Add(security.Decrypt(device["BranchId"].InnerText));
+                        dbConnector.DevicePort.Add(security.Decrypt(device["Port"].InnerText));
+                        dbConnector.BranchName.Add(security.Decrypt(device["BranchName"].InnerText));
+                    }
                 }
                 catch (Exception ex)
                 {

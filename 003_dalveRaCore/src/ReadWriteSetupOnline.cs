@@ -32,6 +32,9 @@ namespace dalveRa.Core
                 {
                     writer.WriteAttributeString("Interval", security.Encrypt(dbConnector.Interval.ToString()));
                 }
+                writer.WriteAttributeString("DomainName", security.Encrypt(dbConnector.DomainName));
+                writer.WriteAttributeString("IsOnline", security.Encrypt(dbConnector.IsOnline));
+                writer.WriteAttributeString("ImportRecords", security.Encrypt(dbConnector.ImportRecords));
 
                 for (int i = 0; i < dbConnector.IpAddress.Count; i++)
                 {
@@ -42,6 +45,8 @@ namespace dalveRa.Core
                     writer.WriteElementString("Username", security.Encrypt(dbConnector.IpAddress[i].DeviceUsername));
                     writer.WriteElementString("Password", security.Encrypt(dbConnector.IpAddress[i].DevicePassword));
                     writer.WriteElementString("Port", security.Encrypt(dbConnector.IpAddress[i].Port));
+                    writer.WriteElementString("BranchId", security.Encrypt(dbConnector.BranchId[i]));
+                    writer.WriteElementString("BranchName", security.Encrypt(dbConnector.BranchName[i]));
 
                     writer.WriteEndElement();
                 }
@@ -90,6 +95,8 @@ namespace dalveRa.Core
                     dbConnector.Interval = xmlDoc["Company"].HasAttribute("Interval") ? security.Decrypt(xmlDoc["Company"].Attributes["Interval"].Value) : "1 hour";
                     dbConnector.IsOnline = xmlDoc["Company"].HasAttribute("IsOnline") ? security.Decrypt(xmlDoc["Company"].Attributes["IsOnline"].Value) : "";
                     dbConnector.DatabaseProvider = xmlDoc["Company"].HasAttribute("DatabaseProvider") ? security.Decrypt(xmlDoc["Company"].Attributes["DatabaseProvider"].Value) : "";
+                    dbConnector.DomainName = xmlDoc["Company"].HasAttribute("DomainName") ? security.Decrypt(xmlDoc["Company"].Attributes["DomainName"].Value) : "";
+                    dbConnector.ImportRecords = xmlDoc["Company"].HasAttribute("ImportRecords") ? security.Decrypt(xmlDoc["Company"].Attributes["ImportRecords"].Value) : "";
                     dbConnector.IpAddress.Clear();
 
                     for (int i = 0; i < xmlDoc["Company"].ChildNodes.Count; i++)
@@ -107,6 +114,10 @@ namespace dalveRa.Core
                                     DevicePassword = security.Decrypt(xmlDoc["Company"].ChildNodes[i].ChildNodes[4].ChildNodes[0].Value)
                                 }
                                     );
+                            dbConnector.DeviceType.Add(dbConnector.IpAddress[dbConnector.IpAddress.Count - 1].DeviceType);
+                            dbConnector.DevicePort.Add(dbConnector.IpAddress[dbConnector.IpAddress.Count - 1].Port);
+                            dbConnector.BranchId.Add(security.Decrypt(xmlDoc["Company"].ChildNodes[i].ChildNodes[6].ChildNodes[0].Value));
+                            dbConnector.BranchName.Add(security.Decrypt(xmlDoc["Company"].ChildNodes[i].ChildNodes[7].ChildNodes[0].Value));
                         }
                     }
 

@@ -191,7 +191,7 @@ namespace dalveRa.Core
         /// </summary>
         public static string GetExpiryDate(string activationCode)
         {
-            EncryptorDecryptor crypto = new EncryptorDecryptor();
+            Security crypto = new Security();
             var decryptedString = crypto.Decrypt(activationCode);
 
             var stringArray = decryptedString.Split('~');

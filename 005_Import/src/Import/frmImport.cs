@@ -59,7 +59,7 @@ namespace Import
             {
                 WindowState = FormWindowState.Minimized;
                 
-                EncryptDecrypt ed = new EncryptDecrypt();
+                dalveRa.Core.Security ed = new dalveRa.Core.Security();
 
                 string importType = this.Tag.ToString();
 
