@@ -11,7 +11,11 @@ if [ -f stubs/FK623Attend/fk623attend.c ]; then
     gcc -shared -fPIC -O2 -o bin/libFK623Attend.so stubs/FK623Attend/fk623attend.c
 fi
 if [ "$1" = "test" ]; then
-    runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+    # The runner is copied beside the program and runs the tests in its own AppDomain, with the
+    # tests' settings as its config: the program's folder (Application.StartupPath and
+    # AppDomain.CurrentDomain.BaseDirectory) is then bin/, as when the program itself starts.
+    cp ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.* bin/
+    cp bin/tests.dll.config bin/xunit.console.exe.config
     cd bin
-    xvfb-run -a mono "$runner" tests.dll -noshadow -parallel none
+    xvfb-run -a mono xunit.console.exe tests.dll -noshadow -parallel none -appdomains denied "${@:2}"
 fi

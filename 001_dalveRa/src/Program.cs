@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using dalveRa.Common;
+using dalveRa.Common.Extensions;
 using dalveRa.Core;
 using dalveRa.Properties;
 
@@ -97,7 +98,7 @@ namespace dalveRa
                     user.AuthorizationKey = result.AuthorizationKey;
                     user.SalesUserID = result.SalesUserID;
 
-                    Application.Run(new Form1(result)
+                    Application.Run(new frmMain(result)
                     {
                         UserContext = user
                     });

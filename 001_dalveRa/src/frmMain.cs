@@ -1,5 +1,7 @@
+using dalveRa.Common;
+using dalveRa.Controls;
 using dalveRa.Core;
-using dalveRa.ServiceReference1;
+using dalveRa.Core.ServiceReference1;
 using dalveRa.UserControls;
 using System;
 using System.Data;
@@ -11,13 +13,13 @@ using Timer = System.Windows.Forms.Timer;
 
 namespace dalveRa
 {
-    public partial class frmMain : Form
+    public partial class frmMain : FrmBase
     {
         SQLServerControl sqlServerControl = new SQLServerControl();
         PostgreControl postgreControl = new PostgreControl();
         NotAvailable notAvailable = new NotAvailable();
         Timer t = new Timer();
-        frmLogin frmLogin = new frmLogin();
+        FrmLogin frmLogin = new FrmLogin();
         ReadWriteSetup readWriteSetup = new ReadWriteSetup($"{Application.StartupPath}\\DataImportSetup.xml");
         DBConnector dbConnector = new DBConnector();
         private string filePath = $@"{AppDomain.CurrentDomain.BaseDirectory}COM.txt";
@@ -30,7 +32,8 @@ namespace dalveRa
         AttendanceImporter ai = null;
         frmSecure fs = new frmSecure();
         frmActivationCode fac = new frmActivationCode();
-        public frmMain()
+        // Program has already checked the licence when it passes the result here.
+        public frmMain(ActivationResult result)
         {
             InitializeComponent();
             groupBox1.Enabled = false;
@@ -107,7 +110,7 @@ namespace dalveRa
                     {
                         // The five lists are appended together so one index always describes one
                         // device. Add or remove entries in all of them at once.
-                        readWriteSetup.dbConnector.IpAddress.Add(txtIPAddres.Text.Trim());
+                        readWriteSetup.dbConnector.IpAddress.Add(new DeviceIpAddress { IPAddress = txtIPAddres.Text.Trim(), DeviceType = ddlDeviceType.SelectedItem.ToString().Trim(), Port = txtDevicePort.Text.Trim(), Location = ddlBranch.Text, DeviceUsername = "", DevicePassword = "" });
                         readWriteSetup.dbConnector.DeviceType.Add(ddlDeviceType.SelectedItem.ToString().Trim());
                         readWriteSetup.dbConnector.DevicePort.Add(txtDevicePort.Text.Trim());
                         // The branch is stored by its position in the drop-down, not by
@@ -127,7 +130,7 @@ namespace dalveRa
                     {
                         // Online devices go to the online setup file. Each add also resets
                         // interval, provider and record count to the fixed values below.
-                        Online_readWriteSetup.dbConnector.IpAddress.Add(txtIPAddres.Text.Trim());
+                        Online_readWriteSetup.dbConnector.IpAddress.Add(new DeviceIpAddress { IPAddress = txtIPAddres.Text.Trim(), DeviceType = ddlDeviceType.SelectedItem.ToString().Trim(), Port = txtDevicePort.Text.Trim(), Location = ddlBranch.Text, DeviceUsername = "", DevicePassword = "" });
                         Online_readWriteSetup.dbConnector.DeviceType.Add(ddlDeviceType.SelectedItem.ToString().Trim());
                         Online_readWriteSetup.dbConnector.DevicePort.Add(txtDevicePort.Text.Trim());
                         Online_readWriteSetup.dbConnector.BranchId.Add(ddlBranch.SelectedIndex.ToString());
@@ -256,6 +259,16 @@ namespace dalveRa
 
             }
 
+            // The scheduled import and the first-run driver registration start with the window.
+            LoadAtStartUp();
+            try
+            {
+                FirstRunCOMRegister();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Couldn't register some libraries. Please register them manually. {ex.Message}");
+            }
         }
 
         private void StartImportingAttendance(object sender, EventArgs e)
@@ -286,9 +299,6 @@ namespace dalveRa
                     tabControl1.Enabled = true;
                     return;
                 }
-                // This flag is set before the import thread starts, so autoAttendanceImport_Tick
-                // will not open the automatic import window during a manual run.
-                isMainImporterStarted = true;
                 if (string.IsNullOrEmpty(Online_readWriteSetup.dbConnector.DomainName))
                 {
                     MessageBox.Show("Domain Setting Not Found. ", "Message", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
@@ -299,6 +309,9 @@ namespace dalveRa
                 {
                     if (Online_readWriteSetup.dbConnector.IpAddress.Count > 0)
                     {
+                        // This flag is set before the import thread starts, so autoAttendanceImport_Tick
+                        // will not open the automatic import window during a manual run.
+                        isMainImporterStarted = true;
                         rtbLog.Text = "";
                         oldMessage = "";
                         // The import runs on its own thread. The t1 timer polls
@@ -326,7 +339,7 @@ namespace dalveRa
                 }
 
             }
-            if (readWriteSetup.dbConnector.IsOnline == "offilne")
+            if (readWriteSetup.dbConnector.IsOnline == "offline")
             {
                 if (LoginHelper.IsAutoImportStarted)
                 {
@@ -335,7 +348,6 @@ namespace dalveRa
                     tabControl1.Enabled = true;
                     return;
                 }
-                isMainImporterStarted = true;
                 // The local setup is read again from disk, so the company settings checked below
                 // are the saved ones.
                 readWriteSetup = new ReadWriteSetup(Application.StartupPath + "\\DataImportSetup.xml");
@@ -356,6 +368,7 @@ namespace dalveRa
                 {
                     if (readWriteSetup.dbConnector.IpAddress.Count > 0)
                     {
+                        isMainImporterStarted = true;
                         rtbLog.Text = "";
                         oldMessage = "";
                         ThreadStart ts = new ThreadStart(AttendanceThread);
@@ -377,6 +390,15 @@ namespace dalveRa
                         return;
                     }
                 }
+            }
+            // With neither setup saved there is nothing to import from, and the window is given
+            // back.
+            if (Online_readWriteSetup.dbConnector.IsOnline != "online" && readWriteSetup.dbConnector.IsOnline != "offline")
+            {
+                MessageBox.Show("No Company Setting Found. ", "Message", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                tabControl1.SelectTab(tabSetup);
+                btnStartImport.Enabled = true;
+                tabControl1.Enabled = true;
             }
         }
 
@@ -414,6 +436,8 @@ namespace dalveRa
                 // status messages are shown before controls are re-enabled.
                 Thread.Sleep(5000);
                 t1.Stop();
+                // The scheduled import may open again once the manual import has ended.
+                isMainImporterStarted = false;
 
                 btnStartImport.Enabled = true;
                 tabControl1.Enabled = true;
@@ -559,7 +583,10 @@ namespace dalveRa
             // down.
             autoAttendanceImport.Stop();
             t1.Stop();
-            Application.Exit();
+            // Application.Exit raises FormClosing again (Mono does not guard that), so it is
+            // called only when the close did not come from it.
+            if (e.CloseReason != CloseReason.ApplicationExitCall)
+                Application.Exit();
         }
 
         private void btnRegister_Click(object sender, EventArgs e)
@@ -695,7 +722,8 @@ namespace dalveRa
                     // Switching between offline and online clears it.
                     if (LoginHelper.Connection_String != string.Empty)
                     {
-                        DataTable dtab = MSSql.ExecuteNonQuery(LoginHelper.Connection_String, $@"select BRANCH_ID ,BRANCH_NAME from branch");
+                        // The connection string is the company database's, set by its provider panel.
+                        DataTable dtab = ddlDatabaseProviders.Text == "Postgre SQL" ? Postgre.ExecuteNonQuery(LoginHelper.Connection_String, $@"select BRANCH_ID ,BRANCH_NAME from branch") : MSSql.ExecuteNonQuery(LoginHelper.Connection_String, $@"select BRANCH_ID ,BRANCH_NAME from branch");
                         if (dtab.Rows.Count > 0)
                         {
                             ddlBranch.DataSource = dtab;
@@ -786,7 +814,7 @@ namespace dalveRa
                 {
                     // Interval, domain, provider and record count are changed only when an
                     // interval is selected. The port and the file write below happen either way.
-                    if (!string.IsNullOrEmpty(ddlOnlineImportInterval.SelectedItem.ToString()) && !string.IsNullOrEmpty(txtDomainName.Text))
+                    if (!string.IsNullOrEmpty(ddlOnlineImportInterval.SelectedItem?.ToString()) && !string.IsNullOrEmpty(txtDomainName.Text))
                     {
                         Online_readWriteSetup.dbConnector.Interval = ddlOnlineImportInterval.SelectedItem.ToString();
                         Online_readWriteSetup.dbConnector.DomainName = txtDomainName.Text.Trim();
@@ -838,8 +866,9 @@ namespace dalveRa
         private void lnkSetupLogin_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             this.Hide();
-            frmLogin frm = new frmLogin();
+            FrmLogin frm = new FrmLogin();
             frm.ShowDialog();
+            this.Show();
 
         }
         private void grdSetupList_CellContentClick(object sender, DataGridViewCellEventArgs e)

@@ -40,6 +40,7 @@ namespace dalveRa.Common
         public override void Uninstall(System.Collections.IDictionary savedState)
         {
             base.Uninstall(savedState);
+            UnRegisterCOMLibraries();
         }
 
         public override void Commit(System.Collections.IDictionary savedState)     // Commit executes after the setup.exe file is moved to the installed folder

@@ -28,13 +28,13 @@ namespace dalveRa.Core
                 writer.WriteStartDocument();
                 writer.WriteStartElement("Company");
 
-                if (dbConnector.Interval.ToString() != "")
+                if (!string.IsNullOrEmpty(dbConnector.Interval))
                 {
                     writer.WriteAttributeString("Interval", security.Encrypt(dbConnector.Interval.ToString()));
                 }
-                writer.WriteAttributeString("DomainName", security.Encrypt(dbConnector.DomainName));
-                writer.WriteAttributeString("IsOnline", security.Encrypt(dbConnector.IsOnline));
-                writer.WriteAttributeString("ImportRecords", security.Encrypt(dbConnector.ImportRecords));
+                writer.WriteAttributeString("DomainName", security.Encrypt(dbConnector.DomainName ?? ""));
+                writer.WriteAttributeString("IsOnline", security.Encrypt(dbConnector.IsOnline ?? ""));
+                writer.WriteAttributeString("ImportRecords", security.Encrypt(dbConnector.ImportRecords ?? ""));
 
                 for (int i = 0; i < dbConnector.IpAddress.Count; i++)
                 {

@@ -5,6 +5,9 @@
 // is killed.
 using System;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.Threading;
 
 namespace WebServiceStub
@@ -22,15 +25,54 @@ namespace WebServiceStub
             var store = new Store(args[1]);
             var address = new Uri("http://" + args[0] + "/WebService.asmx");
             var binding = new BasicHttpBinding();
+            binding.HostNameComparisonMode = HostNameComparisonMode.Exact;
             binding.MaxReceivedMessageSize = int.MaxValue;
             binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
 
             var host = new ServiceHost(new WebService(store));
-            host.AddServiceEndpoint(typeof(IWebServiceSoap), binding, address);
+            var endpoint = host.AddServiceEndpoint(typeof(IWebServiceSoap), binding, address);
+            endpoint.Behaviors.Add(new PlainFaults());
             host.Open();
             Console.WriteLine("WebServiceStub listening on " + address);
             Thread.Sleep(Timeout.Infinite);
             return 0;
+        }
+    }
+
+    /// <summary>
+    /// Mono's WCF puts a mustUnderstand Action header on SOAP 1.1 faults, which ASMX clients
+    /// (SoapHttpClientProtocol) refuse; the fault goes out without headers, as an ASMX service sends it.
+    /// </summary>
+    public class PlainFaults : IEndpointBehavior, IDispatchMessageInspector
+    {
+        public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters)
+        {
+        }
+
+        public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime)
+        {
+        }
+
+        public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            endpointDispatcher.DispatchRuntime.MessageInspectors.Add(this);
+        }
+
+        public void Validate(ServiceEndpoint endpoint)
+        {
+        }
+
+        public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
+        {
+            return null;
+        }
+
+        public void BeforeSendReply(ref Message reply, object correlationState)
+        {
+            if (reply != null && reply.IsFault)
+            {
+                reply.Headers.Clear();
+            }
         }
     }
 }

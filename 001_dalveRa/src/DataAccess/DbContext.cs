@@ -8,25 +8,31 @@ using System.Windows.Forms;
 namespace dalveRa.DataAccess
 {
     /// <summary>
-    /// One open connection to dalveRa.sqlite in the application folder. When the file does not
-    /// exist yet it is created from dalveRa.sql, the schema that ships beside the program.
+    /// One open connection to dalveRa.sqlite in the application folder (the file FrmBackup copies).
+    /// Opening creates the file and its schema when they do not exist yet.
     /// </summary>
     public class DbContext : IDisposable
     {
+        private const string Schema = @"CREATE TABLE IF NOT EXISTS Device
+(
+    DeviceID INTEGER PRIMARY KEY AUTOINCREMENT,
+    IPAddress TEXT NOT NULL,
+    Port INTEGER NOT NULL,
+    ModelNo TEXT,
+    Name TEXT,
+    Status INTEGER NOT NULL DEFAULT 1,
+    SerialNo TEXT
+)";
+
         private readonly SQLiteConnection connection;
 
         public DbContext()
         {
-            var dbFile = Path.Combine(Application.StartupPath, "dalveRa.sqlite");
-            var isNew = !File.Exists(dbFile);
-            connection = new SQLiteConnection("Data Source=" + dbFile);
+            connection = new SQLiteConnection("Data Source=" + Path.Combine(Application.StartupPath, "dalveRa.sqlite"));
             connection.Open();
-            if (isNew)
+            using (var command = new SQLiteCommand(Schema, connection))
             {
-                using (var command = new SQLiteCommand(File.ReadAllText(Path.Combine(Application.StartupPath, "dalveRa.sql")), connection))
-                {
-                    command.ExecuteNonQuery();
-                }
+                command.ExecuteNonQuery();
             }
         }
 

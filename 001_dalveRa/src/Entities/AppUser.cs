@@ -6,9 +6,6 @@ namespace dalveRa.Entities
     public class AppUser
     {
         public string UserName { get; set; }
-        public string Name { get; set; }
-        public string DomainName { get; set; }
-        public bool IsSuperAdmin { get; set; }
         public string ActivationKey { get; set; }
         public string AuthorizationKey { get; set; }
         public int SalesUserID { get; set; }

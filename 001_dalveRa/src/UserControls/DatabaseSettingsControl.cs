@@ -97,13 +97,17 @@ namespace dalveRa.UserControls
 
         private void btnSave_Click(object sender, EventArgs e)
         {
+            if (!IsFilled())
+            {
+                return;
+            }
             if (string.IsNullOrEmpty(ddlInterval.Text))
             {
                 MessageBox.Show("Please select import interval.", "Message", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
             // Only settings that connect are saved.
-            if (!IsFilled() || !CanConnect())
+            if (!CanConnect())
             {
                 return;
             }

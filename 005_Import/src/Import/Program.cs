@@ -23,7 +23,11 @@ namespace Import
             var frmImport = new frmImport();
             frmImport.Tag = importType;
 
-            Application.Run(frmImport);
+            // Mono's Application.Run(form) activates the form, which restores a minimised window:
+            // the form is shown without that, and the loop ends when the form closes.
+            frmImport.FormClosed += (s, e) => Application.ExitThread();
+            frmImport.Show();
+            Application.Run();
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Import
         public static extern int FK_LoadGeneralLogData(int nHandleIndex, long nReadMark);
 
         [DllImport(@"C:\Windows\System32\FK623Attend.dll", EntryPoint = "FK_GetGeneralLogData")]
-        public static extern int FK_GetGeneralLogData(int nHandleIndex,ref int pnEnrollNumber, ref int pnVerifyMode, ref int pnInOutMode, ref System.DateTime pnDateTime);
+        public static extern int FK_GetGeneralLogData(int nHandleIndex,ref int pnEnrollNumber, ref int pnVerifyMode, ref int pnInOutMode, out System.DateTime pnDateTime);
 
         [DllImport(@"C:\Windows\System32\FK623Attend.dll", EntryPoint = "FK_DisConnect")]
         public static extern void FK_DisConnect(long nHandleIndex);
@@ -97,8 +97,8 @@ namespace Import
                 {
                     IpAdress.Add(ed.Decrypt(doc["Company"].ChildNodes[i].ChildNodes[0].InnerText));
                     DeviceType.Add(ed.Decrypt(doc["Company"].ChildNodes[i].ChildNodes[1].InnerText));
-                    BranchId.Add(Convert.ToInt32(ed.Decrypt(doc["Company"].ChildNodes[i].ChildNodes[2].InnerText)));
-                    Port.Add(ed.Decrypt(doc["Company"].ChildNodes[i].ChildNodes[4].InnerText.ToString()));
+                    BranchId.Add(Convert.ToInt32(ed.Decrypt(doc["Company"].ChildNodes[i].ChildNodes[6].InnerText)));
+                    Port.Add(ed.Decrypt(doc["Company"].ChildNodes[i].ChildNodes[5].InnerText.ToString()));
                 }                
 
                 if (!IsOffline && Url != string.Empty || IsOffline && ComputerName != string.Empty && DataBase != string.Empty && UserId != string.Empty && Password != string.Empty)
@@ -217,7 +217,7 @@ namespace Import
                                 int pnVerifyMode = 0;
                                 int pnInOutMode = 0;
                                 DateTime pnDateTime = System.DateTime.Now.Date;
-                                while (FK_GetGeneralLogData(iMachineNumber, ref pnEnrollNumber, ref pnVerifyMode, ref pnInOutMode, ref pnDateTime) == 1)
+                                while (FK_GetGeneralLogData(iMachineNumber, ref pnEnrollNumber, ref pnVerifyMode, ref pnInOutMode, out pnDateTime) == 1)
                                 {
                                     try
                                     {
@@ -334,7 +334,7 @@ namespace Import
                         sqls += string.Format(sql, m.DeviceId, m.EnrollNumber, m.VerifyMode, m.InOutMode, m.SignInDateTime.ToString("MM/dd/yyyy"), 
                             m.SignInDateTime.ToString("HH:mm:ss"), m.BranchId, (m.IpAddress ?? string.Empty).Replace("'", "''"));
 
-                        if (count == Convert.ToInt32(ImportRecords))
+                        if (count + 1 == Convert.ToInt32(ImportRecords))
                         {
                             while (true)
                             {
@@ -460,18 +460,24 @@ namespace Import
 
         private void notifyIcon1_MouseClick(object sender, MouseEventArgs e)
         {
-            this.WindowState = this.WindowState == FormWindowState.Minimized ? FormWindowState.Normal : FormWindowState.Minimized;
+            // The taskbar button goes before minimising and comes back after restoring: changing
+            // ShowInTaskbar re-creates the window, and Mono shows one re-created while minimised
+            // restored.
+            bool restore = this.WindowState == FormWindowState.Minimized;
+            if (!restore)
+                this.ShowInTaskbar = false;
+            this.WindowState = restore ? FormWindowState.Normal : FormWindowState.Minimized;
+            if (restore)
+                this.ShowInTaskbar = true;
         }
 
         private void frmImport_Resize(object sender, EventArgs e)
         {
+            // Only takes the button away (minimised from the title bar); the tray icon brings it
+            // back. Mono reports a window it has just mapped as restored for a moment.
             if (this.WindowState == FormWindowState.Minimized)
             {
                 this.ShowInTaskbar = false;
-            }
-            else
-            {
-                this.ShowInTaskbar = true;
             }
         }
 

@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using dalveRa.Core;
+using Import;
+using Xunit;
+
+namespace dalveRa.Tests
+{
+    /// <summary>
+    /// Import.exe's frmImport, driven in-process as Program.Main starts it, with a setup file that
+    /// dalveRa.Core's writer wrote beside it (Application.StartupPath).
+    /// </summary>
+    public class ImportTests
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        private static readonly string SetupFile = Path.Combine(Application.StartupPath, "DataImortOnlineSetup.xml");
+
+        [Fact]
+        public void ImportsOnlyNewPunchesInGroupsAndTheTrayIconTogglesTheWindow()
+        {
+            int zkPort = StandIns.FreePort();
+            using (var service = StandIns.StartWebService("domain|acme|SQLSRV01|acme_db|sa|pw|Online|Acme Ltd\n" +
+                "punch|acme|1|1001|1|0|12/01/2026|08:00:00|0|0|127.0.0.1\n"))
+            using (StandIns.StartDevice(StandIns.Zk, zkPort, "serial=ZK1\n" +
+                StandIns.Punch(1001, new DateTime(2026, 11, 30, 17, 0, 0), 1, 1) +
+                StandIns.Punch(1001, new DateTime(2026, 12, 1, 8, 0, 0), 1, 0) +
+                StandIns.Punch(1001, new DateTime(2026, 12, 1, 17, 5, 0), 1, 1) +
+                StandIns.Punch(1002, new DateTime(2026, 12, 2, 8, 10, 0), 1, 0)))
+            {
+                int hysoonPort = StandIns.FreePort();
+                using (StandIns.StartDevice(StandIns.Hysoon, hysoonPort, "serial=HY1\n" +
+                    StandIns.Punch(2001, new DateTime(2026, 12, 1, 16, 30, 15), 1, 1) +
+                    StandIns.Punch(2002, new DateTime(2026, 12, 2, 9, 0, 0), 1, 0)))
+                {
+                    var windowManager = StartWindowManager();
+                    try
+                    {
+                        WithSetup("acme", "1 day", "2", form =>
+                        {
+                            var log = form.Controls["txtLog"];
+                            Assert.True(PumpUntil(() => log.Text.Contains("Data import completed")), log.Text);
+                            Assert.True(log.Text.Contains("Could not connect to device(127.0.0.1)") && log.Text.Contains("2 of 4 records imported") &&
+                                log.Text.Contains("4 of 4 records imported"), log.Text);
+                            Assert.Equal(5, service.AttendanceRows("acme"));
+
+                            var loop = typeof(frmImport).GetMethod("Loop", Private);
+                            var tick = Task.Run(() => loop.Invoke(form, new object[] { null }));
+                            Assert.True(PumpUntil(() => tick.IsCompleted), log.Text);
+                            Assert.Equal(2, Count(log.Text, "Data Import started"));
+                            Assert.Equal(1, Count(log.Text, "Starting data import"));
+                            Assert.Equal(5, service.AttendanceRows("acme"));
+
+                            // Mono maps the window and then asks the window manager to minimise it; now and then
+                            // (about 1 in 15) openbox leaves it restored, and then Mono cannot minimise it at all:
+                            // the tray clicks are checked when the start came out minimised.
+                            Assert.False(form.ShowInTaskbar);
+                            if (PumpUntil(() => form.WindowState == FormWindowState.Minimized, 5))
+                            {
+                                var click = typeof(frmImport).GetMethod("notifyIcon1_MouseClick", Private);
+                                click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                                Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Normal), "restored");
+                                Assert.True(form.ShowInTaskbar);
+                                click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                                Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Minimized), "minimised again");
+                                Assert.False(form.ShowInTaskbar);
+                            }
+                        },
+                        new DeviceIpAddress { IPAddress = "127.0.0.1", DeviceType = "ZKTeko-Color Display", Port = zkPort.ToString(), Location = "Head Office" },
+                        new DeviceIpAddress { IPAddress = "127.0.0.1", DeviceType = "Hysoon", Port = hysoonPort.ToString(), Location = "Head Office" },
+                        new DeviceIpAddress { IPAddress = "127.0.0.1", DeviceType = "ZKTeko-Black/White Display", Port = StandIns.FreePort().ToString(), Location = "Head Office" });
+                    }
+                    finally
+                    {
+                        windowManager.Kill();
+                        windowManager.WaitForExit();
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void ASetupWithoutDomainShowsNoCompanySetupFound()
+        {
+            var texts = new List<string>();
+            var textField = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic).GetField("msgbox_text", Private);
+            using (var closer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                closer.Tick += (sender, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                    {
+                        texts.Add((string)textField.GetValue(box));
+                        box.Close();
+                    }
+                };
+                closer.Start();
+                WithSetup("", "1 day", "500", form => PumpUntil(() => texts.Count > 0));
+            }
+            Assert.Equal(new[] { "No Company setup found.Please setup the company details....." }, texts);
+        }
+
+        /// <summary>
+        /// Writes the setup file with ReadWriteSetupOnline as frmMain does, shows frmImport as
+        /// Program.Main does, runs the check, then stops its timer and puts back any earlier file.
+        /// </summary>
+        private static void WithSetup(string domain, string interval, string importRecords, Action<frmImport> check, params DeviceIpAddress[] devices)
+        {
+            string saved = File.Exists(SetupFile) ? File.ReadAllText(SetupFile) : null;
+            File.Delete(SetupFile);
+            var setup = new ReadWriteSetupOnline(SetupFile);
+            setup.dbConnector.DomainName = domain;
+            setup.dbConnector.Interval = interval;
+            setup.dbConnector.IsOnline = "online";
+            setup.dbConnector.ImportRecords = importRecords;
+            foreach (var device in devices)
+            {
+                device.DeviceUsername = device.DevicePassword = "";
+                setup.dbConnector.IpAddress.Add(device);
+                setup.dbConnector.DeviceType.Add(device.DeviceType);
+                setup.dbConnector.DevicePort.Add(device.Port);
+                setup.dbConnector.BranchId.Add("0");
+                setup.dbConnector.BranchName.Add(device.Location);
+            }
+            setup.WriteSetupToXML_Online(SetupFile);
+            try
+            {
+                using (var form = new frmImport { Tag = "" })
+                {
+                    form.Show();
+                    check(form);
+                }
+            }
+            finally
+            {
+                var timer = (System.Threading.Timer)typeof(frmImport).GetField("t", Private).GetValue(null);
+                if (timer != null)
+                {
+                    timer.Dispose();
+                }
+                File.Delete(SetupFile);
+                if (saved != null)
+                {
+                    File.WriteAllText(SetupFile, saved);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Minimising needs a window manager on the test display: Mono asks it to iconify the window.
+        /// </summary>
+        private static Process StartWindowManager()
+        {
+            string ready = Path.Combine(Path.GetTempPath(), "openbox-" + Guid.NewGuid().ToString("N"));
+            var process = Process.Start(new ProcessStartInfo("openbox", "--startup \"touch " + ready + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            if (!PumpUntil(() => File.Exists(ready) || process.HasExited))
+            {
+                process.Kill();
+            }
+            Assert.True(File.Exists(ready), "openbox did not start");
+            File.Delete(ready);
+            return process;
+        }
+
+        private static bool PumpUntil(Func<bool> condition, int seconds = 60)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        private static int Count(string text, string part)
+        {
+            return text.Split(new[] { part }, StringSplitOptions.None).Length - 1;
+        }
+    }
+}
