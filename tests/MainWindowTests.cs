@@ -12,6 +12,7 @@ using dalveRa.Core;
 using dalveRa.Entities;
 using dalveRa.UserControls;
 using Xunit;
+using static dalveRa.Tests.FormDriver;
 
 namespace dalveRa.Tests
 {
@@ -61,10 +62,7 @@ namespace dalveRa.Tests
 
         public void Dispose()
         {
-            foreach (var form in forms)
-            {
-                form.Dispose();
-            }
+            DisposeAll(forms);
             foreach (var file in ProgramFiles)
             {
                 File.Delete(file);
@@ -103,97 +101,6 @@ namespace dalveRa.Tests
             frmMain main = null;
             Assert.Empty(Answering(() => main = Show(new frmMain(null))));
             return main;
-        }
-
-        private static void Pump(int milliseconds)
-        {
-            var end = DateTime.Now.AddMilliseconds(milliseconds);
-            do
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            while (DateTime.Now < end);
-        }
-
-        private static bool WaitUntil(Func<bool> condition, int seconds)
-        {
-            var end = DateTime.Now.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.Now > end)
-                {
-                    return false;
-                }
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return true;
-        }
-
-        /// <summary>
-        /// Runs the action while a timer answers every message box it opens; returns their texts.
-        /// </summary>
-        private static List<string> Answering(Action action)
-        {
-            var texts = new List<string>();
-            var textField = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic).GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (sender, e) =>
-                {
-                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
-                    {
-                        texts.Add((string)textField.GetValue(box));
-                        box.Close();
-                    }
-                };
-                timer.Start();
-                action();
-                Pump(100);
-            }
-            return texts;
-        }
-
-        private static FieldInfo FindField(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-                if (field != null)
-                {
-                    return field;
-                }
-            }
-            throw new MissingFieldException(name);
-        }
-
-        private static T Get<T>(object target, string name)
-        {
-            return (T)FindField(target.GetType(), name).GetValue(target);
-        }
-
-        private static object Call(object target, string method, params object[] args)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    return info.Invoke(target, args);
-                }
-            }
-            throw new MissingMethodException(method);
-        }
-
-        private static void Click(object target, string handler)
-        {
-            Call(target, handler, null, EventArgs.Empty);
-        }
-
-        private static void SetText(object target, string textBox, string text)
-        {
-            Get<Control>(target, textBox).Text = text;
         }
 
         // ---- 1.-3. imports ---------------------------------------------------------------------

@@ -13,6 +13,7 @@ using System.Xml;
 using dalveRa.Common;
 using dalveRa.Core;
 using Xunit;
+using static dalveRa.Tests.FormDriver;
 
 namespace dalveRa.Tests
 {
@@ -69,10 +70,7 @@ namespace dalveRa.Tests
         public void Dispose()
         {
             // Dispose, not Close: closing frmMain ends the application (Application.Exit).
-            foreach (var form in forms)
-            {
-                form.Dispose();
-            }
+            DisposeAll(forms);
             foreach (var file in ProgramFiles)
             {
                 File.Delete(file);
@@ -442,82 +440,6 @@ namespace dalveRa.Tests
             form.Show();
             Pump(100);
             return form;
-        }
-
-        private static void Pump(int milliseconds)
-        {
-            var end = DateTime.Now.AddMilliseconds(milliseconds);
-            do
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            while (DateTime.Now < end);
-        }
-
-        /// <summary>
-        /// Runs the action while a timer answers every message box it opens; returns their texts.
-        /// </summary>
-        private static List<string> Answering(Action action)
-        {
-            var texts = new List<string>();
-            var textField = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic).GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (sender, e) =>
-                {
-                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
-                    {
-                        texts.Add((string)textField.GetValue(box));
-                        box.Close();
-                    }
-                };
-                timer.Start();
-                action();
-                Pump(100);
-            }
-            return texts;
-        }
-
-        private static FieldInfo FindField(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-                if (field != null)
-                {
-                    return field;
-                }
-            }
-            throw new MissingFieldException(name);
-        }
-
-        private static T Get<T>(object target, string name)
-        {
-            return (T)FindField(target.GetType(), name).GetValue(target);
-        }
-
-        private static object Call(object target, string method, params object[] args)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    return info.Invoke(target, args);
-                }
-            }
-            throw new MissingMethodException(method);
-        }
-
-        private static void Click(object target, string handler)
-        {
-            Call(target, handler, null, EventArgs.Empty);
-        }
-
-        private static void SetText(object target, string textBox, string text)
-        {
-            Get<Control>(target, textBox).Text = text;
         }
     }
 }
