@@ -7,9 +7,8 @@ export MONO_IOMAP=all
 dotnet build dalveRa.sln -nologo -v q
 mkdir -p bin/stubs
 chmod +x bin/stubs/cmd.exe
-if [ -f stubs/FK623Attend/fk623attend.c ]; then
-    gcc -shared -fPIC -O2 -o bin/libFK623Attend.so stubs/FK623Attend/fk623attend.c
-fi
+# The FK623Attend replacement (the Hysoon device SDK), mapped by <dllmap> in the configs.
+gcc -shared -fPIC -O2 -o bin/libFK623Attend.so stubs/FK623Attend/fk623attend.c
 if [ "$1" = "test" ]; then
     # The runner is copied beside the program and runs the tests in its own AppDomain, with the
     # tests' settings as its config: the program's folder (Application.StartupPath and

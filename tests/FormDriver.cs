@@ -12,6 +12,17 @@ namespace dalveRa.Tests
     /// </summary>
     public static class FormDriver
     {
+        /// <summary>
+        /// The test thread keeps no WinForms synchronization context: Mono's web request code
+        /// posts some of its continuations to it, and the thread that waits for the web service's
+        /// answer (frmMain calls it from its own thread) would then wait until the call times out.
+        /// </summary>
+        public static void NoSynchronizationContext()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+        }
+
         public static void Pump(int milliseconds)
         {
             var end = DateTime.Now.AddMilliseconds(milliseconds);

@@ -45,6 +45,7 @@ namespace dalveRa.Tests
 
         public MainWindowTests()
         {
+            NoSynchronizationContext();
             Directory.CreateDirectory(dir);
             // The program's files of other tests are kept aside and put back afterwards.
             foreach (var file in ProgramFiles.Where(File.Exists))

@@ -52,6 +52,7 @@ namespace dalveRa.Tests
 
         public ProgramTests()
         {
+            NoSynchronizationContext();
             Directory.CreateDirectory(dir);
             // The program's files of other runs are kept aside and put back afterwards.
             foreach (var file in ProgramFiles.Where(File.Exists))
