@@ -22,6 +22,9 @@ namespace dalveRa
             log4net.Config.XmlConfigurator.Configure();
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // Mono's web requests post some of their continuations to the WinForms synchronization
+            // context, so a web service call made from a window's thread would wait for itself.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
 
             ActivationResult result = null;
             var thumb = string.Empty;
