@@ -23,6 +23,7 @@ namespace dalveRa.Tests
 
         public CoreTests()
         {
+            FormDriver.NoSynchronizationContext();
             Directory.CreateDirectory(dir);
         }
 

@@ -13,9 +13,10 @@ namespace dalveRa.Tests
     public static class FormDriver
     {
         /// <summary>
-        /// The test thread keeps no WinForms synchronization context: Mono's web request code
-        /// posts some of its continuations to it, and the thread that waits for the web service's
-        /// answer (frmMain calls it from its own thread) would then wait until the call times out.
+        /// The test thread keeps no WinForms synchronization context (as dalveRa.exe installs
+        /// none): Mono's web request code posts some of its continuations to it, and a thread that
+        /// waits for a web answer (frmMain's web service calls, the Hikvision client's requests)
+        /// would then wait until the call times out.
         /// </summary>
         public static void NoSynchronizationContext()
         {
