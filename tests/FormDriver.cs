@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -22,6 +23,35 @@ namespace dalveRa.Tests
         {
             WindowsFormsSynchronizationContext.AutoInstall = false;
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+        }
+
+        /// <summary>
+        /// The program's files left by other tests are moved into the test's own folder.
+        /// </summary>
+        public static void KeepAside(string[] files, string dir)
+        {
+            Directory.CreateDirectory(dir);
+            foreach (var file in files.Where(File.Exists))
+            {
+                File.Move(file, Path.Combine(dir, Path.GetFileName(file) + ".kept"));
+            }
+        }
+
+        /// <summary>
+        /// The test's own program files go; those kept aside are put back.
+        /// </summary>
+        public static void PutBack(string[] files, string dir)
+        {
+            foreach (var file in files)
+            {
+                File.Delete(file);
+                var kept = Path.Combine(dir, Path.GetFileName(file) + ".kept");
+                if (File.Exists(kept))
+                {
+                    File.Move(kept, file);
+                }
+            }
+            Directory.Delete(dir, true);
         }
 
         public static void Pump(int milliseconds)

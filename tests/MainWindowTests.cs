@@ -46,12 +46,8 @@ namespace dalveRa.Tests
         public MainWindowTests()
         {
             NoSynchronizationContext();
-            Directory.CreateDirectory(dir);
             // The program's files of other tests are kept aside and put back afterwards.
-            foreach (var file in ProgramFiles.Where(File.Exists))
-            {
-                File.Move(file, Path.Combine(dir, Path.GetFileName(file) + ".kept"));
-            }
+            KeepAside(ProgramFiles, dir);
             LoginHelper.IsLogIn = false;
             LoginHelper.IsSuperAdmin = false;
             LoginHelper.IsAdmin_OnlineCustomer = false;
@@ -64,16 +60,7 @@ namespace dalveRa.Tests
         public void Dispose()
         {
             DisposeAll(forms);
-            foreach (var file in ProgramFiles)
-            {
-                File.Delete(file);
-                var kept = Path.Combine(dir, Path.GetFileName(file) + ".kept");
-                if (File.Exists(kept))
-                {
-                    File.Move(kept, file);
-                }
-            }
-            Directory.Delete(dir, true);
+            PutBack(ProgramFiles, dir);
         }
 
         // ---- driving the windows -------------------------------------------------------------

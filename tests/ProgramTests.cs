@@ -30,13 +30,13 @@ namespace dalveRa.Tests
             "branch|acme|2|Warehouse\n" +
             "user|acme|alice|right-pass|Alice Admin\n";
 
-        // Under the test runner Application.StartupPath (frmMain's setup files) is the runner's
-        // folder; COM.txt, Secret.txt and Login.xml are in bin/.
+        // The program's folder: frmMain's setup files are found through Application.StartupPath,
+        // COM.txt, Secret.txt and Login.xml through the base directory.
         private static readonly string AppFolder = Application.StartupPath;
         private static readonly string BinFolder = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly string OnlineFile = Path.Combine(AppFolder, "DataImortOnlineSetup.xml");
         private static readonly string OfflineFile = Path.Combine(AppFolder, "DataImportSetup.xml");
-        // frmMain's own expression (the runner's base directory has no trailing separator).
+        // frmMain's own expression.
         private static readonly string ComFile = AppDomain.CurrentDomain.BaseDirectory + "COM.txt";
         private static readonly string[] ProgramFiles =
         {
@@ -53,12 +53,8 @@ namespace dalveRa.Tests
         public ProgramTests()
         {
             NoSynchronizationContext();
-            Directory.CreateDirectory(dir);
             // The program's files of other runs are kept aside and put back afterwards.
-            foreach (var file in ProgramFiles.Where(File.Exists))
-            {
-                File.Move(file, Path.Combine(dir, Path.GetFileName(file) + ".kept"));
-            }
+            KeepAside(ProgramFiles, dir);
             // The driver counts as registered, so frmMain's first start does not run COMRegister.exe.
             File.WriteAllText(ComFile, new Security().Encrypt("1"));
             LoginHelper.IsLogIn = false;
@@ -72,16 +68,7 @@ namespace dalveRa.Tests
         {
             // Dispose, not Close: closing frmMain ends the application (Application.Exit).
             DisposeAll(forms);
-            foreach (var file in ProgramFiles)
-            {
-                File.Delete(file);
-                var kept = Path.Combine(dir, Path.GetFileName(file) + ".kept");
-                if (File.Exists(kept))
-                {
-                    File.Move(kept, file);
-                }
-            }
-            Directory.Delete(dir, true);
+            PutBack(ProgramFiles, dir);
         }
 
         // ---- 1. licence and activation ---------------------------------------------------------
