@@ -69,7 +69,7 @@ namespace dalveRa.Tests
             Assert.Equal(new[] { "1 hour", "pghost", "user1", "pass1", "Postgre SQL", "attdb", "offline" },
                 new[] { read.Interval, read.ComputerName, read.UserId, read.Password, read.DatabaseProvider, read.Database, read.IsOnline });
             Assert.Equal(5432, read.DatabasePort);
-            Assert.Equal("127.0.0.1|Hysoon|5005", string.Join("|", read.IpAddress.Select(d => d.IPAddress + "|" + d.DeviceType + "|" + d.Port)));
+            Assert.Equal("127.0.0.1|Hysoon|5005|North", string.Join("|", read.IpAddress.Select(d => d.IPAddress + "|" + d.DeviceType + "|" + d.Port + "|" + d.Location)));
             Assert.Equal(new[] { "Hysoon", "2", "North", "5005" }, new[] { read.DeviceType[0], read.BranchId[0], read.BranchName[0], read.DevicePort[0] });
 
             string codeFile = Path.Combine(dir, "Code.xml");
@@ -266,11 +266,6 @@ namespace dalveRa.Tests
                 Assert.Contains(messages, m => m.Contains("2 records read from (127.0.0.1)"));
                 Assert.Contains("Could not connect to device(127.0.0.1).", AttendanceImporter.Message);
 
-                using (var conn = new OracleConnection("Data Source=" + oracleFile))
-                {
-                    conn.Open();
-                    new OracleCommand("CREATE TABLE EMP_ATT_TEMP (EMP_CD VARCHAR2(20), ATT_DATE VARCHAR2(10), ATT_TIME VARCHAR2(8), ATT_FLAG VARCHAR2(1), IpAddress VARCHAR2(40))", conn).ExecuteNonQuery();
-                }
                 importer.StartImport();
                 Assert.Equal(10, OracleRows(oracleFile));
                 Assert.Contains("Data import completed...", AttendanceImporter.Message);

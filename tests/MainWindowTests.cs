@@ -122,16 +122,13 @@ namespace dalveRa.Tests
         }
 
         /// <summary>
-        /// The import's target table in the Oracle replacement's database file (Data Source).
+        /// The Oracle replacement's database file (Data Source), removed so that the import
+        /// creates it with the shipped schema.
         /// </summary>
         private static string OracleDatabase(string dataSource = "oracle.sqlite")
         {
             var file = Path.Combine(BinFolder, dataSource);
-            using (var connection = new SQLiteConnection("Data Source=" + file))
-            {
-                connection.Open();
-                new SQLiteCommand("CREATE TABLE IF NOT EXISTS EMP_ATT_TEMP(EMP_CD TEXT, ATT_DATE TEXT, ATT_TIME TEXT, IpAddress TEXT, ATT_FLAG TEXT)", connection).ExecuteNonQuery();
-            }
+            File.Delete(file);
             return file;
         }
 
@@ -320,13 +317,17 @@ namespace dalveRa.Tests
 
         /// <summary>
         /// COMRegister.exe and COMUnregister.exe run regsvr32 through the cmd.exe stand-in
-        /// (bin/stubs on PATH), which records registrations in %windir%\regsvr32.txt.
+        /// (bin/stubs on PATH), which records registrations in %windir%\regsvr32.txt; the device
+        /// SDK's zkemkeeper.dll is in place in both system folders.
         /// </summary>
         private string[] WithWindows(Action action)
         {
             var windir = Path.Combine(dir, "Windows");
-            Directory.CreateDirectory(Path.Combine(windir, "System32"));
-            Directory.CreateDirectory(Path.Combine(windir, "SysWOW64"));
+            foreach (var system in new[] { "System32", "SysWOW64" })
+            {
+                Directory.CreateDirectory(Path.Combine(windir, system));
+                File.WriteAllText(Path.Combine(windir, system, "zkemkeeper.dll"), "device SDK");
+            }
             var oldWindir = Environment.GetEnvironmentVariable("windir");
             var oldPath = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("windir", windir);

@@ -233,6 +233,9 @@ namespace dalveRa.Tests
                 Assert.Equal("ZKTeko-Color Display", device.DeviceType);
                 Assert.Equal("4370", device.Port);
                 Assert.Equal("Warehouse", device.Location);
+                var scheduled = Get<System.Windows.Forms.Timer>(main, "autoAttendanceImport");
+                Assert.True(scheduled.Enabled);
+                Assert.Equal(30 * 60000, scheduled.Interval);
             }
         }
 
@@ -261,6 +264,7 @@ namespace dalveRa.Tests
             Assert.Equal("127.0.0.1", saved.ComputerName);
             Assert.Equal("127.0.0.1", Assert.Single(saved.IpAddress).IPAddress);
             Assert.Equal("5005", Assert.Single(saved.DevicePort));
+            Assert.True(Get<System.Windows.Forms.Timer>(main, "autoAttendanceImport").Enabled);
             Assert.False(File.Exists(OnlineFile));
         }
 

@@ -122,9 +122,10 @@ namespace dalveRa
                         grdSetupList.DataSource = ListToDataTable.DeviceList(readWriteSetup.dbConnector);
                         txtIPAddres.Text = "";
                         autoAttendanceImport.Stop();
-                        // The scheduled import is stopped and its interval recalculated from the
-                        // saved interval text.
+                        // The scheduled import is stopped, its interval recalculated from the
+                        // saved interval text, and started again.
                         autoAttendanceImport.Interval = InternvalWatcher.GetMilliSecond(readWriteSetup.dbConnector.Interval);
+                        autoAttendanceImport.Start();
                     }
                     else
                     {
@@ -147,6 +148,7 @@ namespace dalveRa
                         txtIPAddres.Text = "";
                         autoAttendanceImport.Stop();
                         autoAttendanceImport.Interval = InternvalWatcher.GetMilliSecond(Online_readWriteSetup.dbConnector.Interval);
+                        autoAttendanceImport.Start();
                     }
                     System.Windows.Forms.MessageBox.Show(result, "Message", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 

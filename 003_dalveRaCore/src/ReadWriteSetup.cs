@@ -133,7 +133,7 @@ namespace dalveRa.Core
                     dbConnector.IsOnline = company.HasAttribute("IsOnline") ? security.Decrypt(company.Attributes["IsOnline"].Value) : "";
                     foreach (XmlNode device in company.GetElementsByTagName("IPAddressDetails"))
                     {
-                        dbConnector.IpAddress.Add(new DeviceIpAddress { IPAddress = security.Decrypt(device["IPAddress"].InnerText), DeviceType = security.Decrypt(device["DeviceType"].InnerText), Port = security.Decrypt(device["Port"].InnerText) });
+                        dbConnector.IpAddress.Add(new DeviceIpAddress { IPAddress = security.Decrypt(device["IPAddress"].InnerText), DeviceType = security.Decrypt(device["DeviceType"].InnerText), Port = security.Decrypt(device["Port"].InnerText), Location = security.Decrypt(device["BranchName"].InnerText) });
                         dbConnector.DeviceType.Add(security.Decrypt(device["DeviceType"].InnerText));
                         dbConnector.BranchId.Add(security.Decrypt(device["BranchId"].InnerText));
                         dbConnector.DevicePort.Add(security.Decrypt(device["Port"].InnerText));

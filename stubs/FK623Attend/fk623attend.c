@@ -98,7 +98,11 @@ static int send_line(struct connection *c, const char *line)
     size_t sent = 0;
     while (sent < length)
     {
-        ssize_t n = send(c->fd, line + sent, length - sent, MSG_NOSIGNAL);
+        ssize_t n;
+        do
+        {
+            n = send(c->fd, line + sent, length - sent, MSG_NOSIGNAL);
+        } while (n < 0 && errno == EINTR);
         if (n <= 0)
         {
             return -1;
@@ -133,11 +137,20 @@ static int read_line(struct connection *c, char *out, size_t size)
             return -1;
         }
         struct pollfd p = { c->fd, POLLIN, 0 };
-        if (poll(&p, 1, c->timeout) <= 0)
+        int ready;
+        do
+        {
+            ready = poll(&p, 1, c->timeout);
+        } while (ready < 0 && errno == EINTR);
+        if (ready <= 0)
         {
             return -1;
         }
-        ssize_t n = recv(c->fd, c->buffer + c->length, sizeof(c->buffer) - (size_t)c->length, 0);
+        ssize_t n;
+        do
+        {
+            n = recv(c->fd, c->buffer + c->length, sizeof(c->buffer) - (size_t)c->length, 0);
+        } while (n < 0 && errno == EINTR);
         if (n <= 0)
         {
             return -1;
@@ -169,12 +182,18 @@ static int open_socket(const char *host, int port, int timeout)
         int flags = fcntl(fd, F_GETFL, 0);
         fcntl(fd, F_SETFL, flags | O_NONBLOCK);
         int ok = connect(fd, a->ai_addr, a->ai_addrlen) == 0;
-        if (!ok && errno == EINPROGRESS)
+        /* A non-blocking connect that a signal interrupts goes on by itself, as EINPROGRESS. */
+        if (!ok && (errno == EINPROGRESS || errno == EINTR))
         {
             struct pollfd p = { fd, POLLOUT, 0 };
             int error = 0;
             socklen_t length = sizeof(error);
-            ok = poll(&p, 1, timeout) == 1 && getsockopt(fd, SOL_SOCKET, SO_ERROR, &error, &length) == 0 && error == 0;
+            int ready;
+            do
+            {
+                ready = poll(&p, 1, timeout);
+            } while (ready < 0 && errno == EINTR);
+            ok = ready == 1 && getsockopt(fd, SOL_SOCKET, SO_ERROR, &error, &length) == 0 && error == 0;
         }
         if (!ok)
         {

@@ -2,7 +2,9 @@
 // There is no Oracle server here: the connection hands on to a SQLite file. The connection
 // string's Data Source names that file (relative to the application's base directory); an empty
 // Data Source is Oracle's default local instance, the file "oracle.sqlite" in that directory.
-// User ID and Password are accepted and not checked (SQLite has no users).
+// User ID and Password are accepted and not checked (SQLite has no users). A database file that
+// does not exist yet is created with the schema "OracleSchema.sql" from that directory (the
+// customer's database set up for the program); an existing file is left as it is.
 using System;
 using System.Data.Common;
 using System.Data.SQLite;
@@ -13,6 +15,7 @@ namespace Oracle.DataAccess.Client
     public class OracleConnection : IDisposable
     {
         private const string DefaultInstance = "oracle.sqlite";
+        private const string Schema = "OracleSchema.sql";
 
         private readonly string file;
 
@@ -36,7 +39,16 @@ namespace Oracle.DataAccess.Client
             var builder = new SQLiteConnectionStringBuilder();
             builder.DataSource = file;
             var connection = new SQLiteConnection(builder.ConnectionString);
+            bool created = !File.Exists(file);
             connection.Open();
+            var schema = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Schema);
+            if (created && File.Exists(schema))
+            {
+                using (var command = new SQLiteCommand(File.ReadAllText(schema), connection))
+                {
+                    command.ExecuteNonQuery();
+                }
+            }
             // Oracle's one-row table DUAL, which SELECT ... FROM dual statements read.
             using (var command = new SQLiteCommand("CREATE TEMP VIEW IF NOT EXISTS dual AS SELECT 'X' AS DUMMY", connection))
             {

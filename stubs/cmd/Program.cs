@@ -1,7 +1,9 @@
 // Stand-in for the Windows command shell (cmd.exe), which Mono on Linux does not have.
 // It carries out only what the project's programs ask of it: "/c regsvr32 [-u] [/s] <path>".
 // %NAME% in the command is expanded from the environment, as cmd does. Registering adds the
-// path to the registration record %windir%\regsvr32.txt (one path a line); -u removes it.
+// path to the registration record %windir%\regsvr32.txt (one path a line); -u removes it. As
+// regsvr32 fails for a module it cannot load, registering a file that is not there fails (exit
+// code 3), and so does unregistering a path that is not recorded; neither changes the record.
 // Any other command: it says that it is a stand-in and exits 1.
 // Mono splits a started program's arguments as a POSIX shell does, so the single backslashes of
 // an unquoted "%windir%\System32\x.dll" are lost on the way: the stand-in puts the folder
@@ -49,6 +51,11 @@ namespace CmdStandIn
             {
                 path = Path.Combine(Environment.CurrentDirectory, path);
             }
+            if (!unregister && !File.Exists(path))
+            {
+                Console.Error.WriteLine("regsvr32: the module \"{0}\" failed to load.", path);
+                return 3;
+            }
 
             // A lock file, made only when it does not exist yet, keeps two regsvr32 started at the
             // same time from writing the record at once: the second one waits.
@@ -68,7 +75,12 @@ namespace CmdStandIn
             try
             {
                 var registered = File.Exists(record) ? File.ReadAllLines(record).ToList() : new List<string>();
-                registered.RemoveAll(p => string.Equals(p, path, StringComparison.OrdinalIgnoreCase));
+                var recorded = registered.RemoveAll(p => string.Equals(p, path, StringComparison.OrdinalIgnoreCase)) > 0;
+                if (unregister && !recorded)
+                {
+                    Console.Error.WriteLine("regsvr32: the module \"{0}\" is not registered.", path);
+                    return 3;
+                }
                 if (!unregister)
                 {
                     registered.Add(path);
