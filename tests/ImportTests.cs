@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -57,20 +58,23 @@ namespace dalveRa.Tests
                             Assert.Equal(1, Count(log.Text, "Starting data import"));
                             Assert.Equal(5, service.AttendanceRows("acme"));
 
-                            // Mono maps the window and then asks the window manager to minimise it; now and then
-                            // (about 1 in 15) openbox leaves it restored, and then Mono cannot minimise it at all:
-                            // the tray clicks are checked when the start came out minimised.
+                            // Started minimised and out of the taskbar; the tray icon restores the window and
+                            // minimises it again, and after a minimise from the window manager (the title bar's
+                            // button) it restores it once more.
+                            Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Minimized, 5), "started minimised");
                             Assert.False(form.ShowInTaskbar);
-                            if (PumpUntil(() => form.WindowState == FormWindowState.Minimized, 5))
-                            {
-                                var click = typeof(frmImport).GetMethod("notifyIcon1_MouseClick", Private);
-                                click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
-                                Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Normal), "restored");
-                                Assert.True(form.ShowInTaskbar);
-                                click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
-                                Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Minimized), "minimised again");
-                                Assert.False(form.ShowInTaskbar);
-                            }
+                            var click = typeof(frmImport).GetMethod("notifyIcon1_MouseClick", Private);
+                            click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Normal), "restored");
+                            click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Minimized), "minimised again");
+                            click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Normal), "restored again");
+                            IconifyFromWindowManager(form);
+                            Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Minimized), "minimised by the window manager");
+                            click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Normal), "restored after the window manager's minimise");
+                            Assert.False(form.ShowInTaskbar);
                         },
                         new DeviceIpAddress { IPAddress = "127.0.0.1", DeviceType = "ZKTeko-Color Display", Port = zkPort.ToString(), Location = "Head Office" },
                         new DeviceIpAddress { IPAddress = "127.0.0.1", DeviceType = "Hysoon", Port = hysoonPort.ToString(), Location = "Head Office" },
@@ -171,6 +175,50 @@ namespace dalveRa.Tests
             Assert.True(File.Exists(ready), "openbox did not start");
             File.Delete(ready);
             return process;
+        }
+
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11")]
+        private static extern int XDefaultScreen(IntPtr display);
+
+        [DllImport("libX11")]
+        private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+
+        [DllImport("libX11")]
+        private static extern int XFree(IntPtr data);
+
+        [DllImport("libX11")]
+        private static extern int XIconifyWindow(IntPtr display, IntPtr window, int screen);
+
+        [DllImport("libX11")]
+        private static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>
+        /// Asks the window manager, over a connection of its own, to minimise the form's top-level
+        /// window, as the title bar's minimise button does: Mono learns of it only from the window
+        /// manager. Mono's form handle is the client window inside that top-level window.
+        /// </summary>
+        private static void IconifyFromWindowManager(Form form)
+        {
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            Assert.NotEqual(IntPtr.Zero, display);
+            try
+            {
+                IntPtr root, parent, children;
+                int count;
+                Assert.NotEqual(0, XQueryTree(display, form.Handle, out root, out parent, out children, out count));
+                if (children != IntPtr.Zero)
+                {
+                    XFree(children);
+                }
+                Assert.NotEqual(0, XIconifyWindow(display, parent, XDefaultScreen(display)));
+            }
+            finally
+            {
+                XCloseDisplay(display);
+            }
         }
 
         private static bool PumpUntil(Func<bool> condition, int seconds = 60)

@@ -51,15 +51,13 @@ namespace Import
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
             this.Name = "frmImport";
-            // Starts minimised and out of the taskbar before the window exists: turning
-            // ShowInTaskbar off later (frmImport_Resize) re-creates the window, and Mono shows
-            // the new one restored.
+            // Out of the taskbar from the start and left so: changing ShowInTaskbar re-creates the
+            // window, and Mono then raises Load again and reads the new window as restored while
+            // it is minimised.
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Import";
-            this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-            // Shown comes once; Mono raises Load again each time the window is re-created.
-            this.Shown += new System.EventHandler(this.frmImport_Load);
+            this.Load += new System.EventHandler(this.frmImport_Load);
             this.Resize += new System.EventHandler(this.frmImport_Resize);
             this.ResumeLayout(false);
             this.PerformLayout();

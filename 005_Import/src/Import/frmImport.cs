@@ -460,21 +460,13 @@ namespace Import
 
         private void notifyIcon1_MouseClick(object sender, MouseEventArgs e)
         {
-            // The taskbar button goes before minimising and comes back after restoring: changing
-            // ShowInTaskbar re-creates the window, and Mono shows one re-created while minimised
-            // restored.
-            bool restore = this.WindowState == FormWindowState.Minimized;
-            if (!restore)
-                this.ShowInTaskbar = false;
-            this.WindowState = restore ? FormWindowState.Normal : FormWindowState.Minimized;
-            if (restore)
-                this.ShowInTaskbar = true;
+            this.WindowState = this.WindowState == FormWindowState.Minimized ? FormWindowState.Normal : FormWindowState.Minimized;
         }
 
         private void frmImport_Resize(object sender, EventArgs e)
         {
-            // Only takes the button away (minimised from the title bar); the tray icon brings it
-            // back. Mono reports a window it has just mapped as restored for a moment.
+            // ShowInTaskbar starts false (designer) and is not turned back on when the window is
+            // restored: under Mono that re-creates the window (see InitializeComponent).
             if (this.WindowState == FormWindowState.Minimized)
             {
                 this.ShowInTaskbar = false;
