@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using dalveRa.Core;
 
 namespace dalveRa.Tests
 {
@@ -52,6 +53,29 @@ namespace dalveRa.Tests
                 }
             }
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// Writes the online setup file with ReadWriteSetupOnline as frmMain does, every device in
+        /// branch 0.
+        /// </summary>
+        public static void SaveOnlineSetup(string file, string domain, string interval, string importRecords, params DeviceIpAddress[] devices)
+        {
+            var setup = new ReadWriteSetupOnline(file);
+            setup.dbConnector.Interval = interval;
+            setup.dbConnector.DomainName = domain;
+            setup.dbConnector.IsOnline = "online";
+            setup.dbConnector.DatabaseProvider = "SQL Server";
+            setup.dbConnector.ImportRecords = importRecords;
+            foreach (var device in devices)
+            {
+                setup.dbConnector.IpAddress.Add(device);
+                setup.dbConnector.DeviceType.Add(device.DeviceType);
+                setup.dbConnector.DevicePort.Add(device.Port);
+                setup.dbConnector.BranchId.Add("0");
+                setup.dbConnector.BranchName.Add(device.Location);
+            }
+            setup.WriteSetupToXML_Online(file);
         }
 
         public static void Pump(int milliseconds)

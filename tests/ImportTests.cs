@@ -118,21 +118,11 @@ namespace dalveRa.Tests
         {
             string saved = File.Exists(SetupFile) ? File.ReadAllText(SetupFile) : null;
             File.Delete(SetupFile);
-            var setup = new ReadWriteSetupOnline(SetupFile);
-            setup.dbConnector.DomainName = domain;
-            setup.dbConnector.Interval = interval;
-            setup.dbConnector.IsOnline = "online";
-            setup.dbConnector.ImportRecords = importRecords;
             foreach (var device in devices)
             {
                 device.DeviceUsername = device.DevicePassword = "";
-                setup.dbConnector.IpAddress.Add(device);
-                setup.dbConnector.DeviceType.Add(device.DeviceType);
-                setup.dbConnector.DevicePort.Add(device.Port);
-                setup.dbConnector.BranchId.Add("0");
-                setup.dbConnector.BranchName.Add(device.Location);
             }
-            setup.WriteSetupToXML_Online(SetupFile);
+            FormDriver.SaveOnlineSetup(SetupFile, domain, interval, importRecords, devices);
             try
             {
                 using (var form = new frmImport { Tag = "" })

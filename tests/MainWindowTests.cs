@@ -103,22 +103,7 @@ namespace dalveRa.Tests
         /// </summary>
         private static void SaveOnlineSetup(params DeviceIpAddress[] devices)
         {
-            var file = Path.Combine(AppFolder, "DataImortOnlineSetup.xml");
-            var setup = new ReadWriteSetupOnline(file);
-            setup.dbConnector.Interval = "30 min";
-            setup.dbConnector.DomainName = "acme";
-            setup.dbConnector.IsOnline = "online";
-            setup.dbConnector.DatabaseProvider = "SQL Server";
-            setup.dbConnector.ImportRecords = "500";
-            foreach (var device in devices)
-            {
-                setup.dbConnector.IpAddress.Add(device);
-                setup.dbConnector.DeviceType.Add(device.DeviceType);
-                setup.dbConnector.DevicePort.Add(device.Port);
-                setup.dbConnector.BranchId.Add("0");
-                setup.dbConnector.BranchName.Add(device.Location);
-            }
-            setup.WriteSetupToXML_Online(file);
+            FormDriver.SaveOnlineSetup(Path.Combine(AppFolder, "DataImortOnlineSetup.xml"), "acme", "30 min", "500", devices);
         }
 
         /// <summary>
