@@ -353,7 +353,8 @@ namespace dalveRa.Tests
                 var main = forms.OfType<frmMain>().Single();
                 Click(main, "btnUnregister_Click");
                 Assert.Equal("0", RegisteredState());
-                Assert.True(WaitUntil(() => File.ReadAllLines(Path.Combine(dir, "Windows", "regsvr32.txt")).Length == 0, 30));
+                // COMUnregister deletes each folder's SDK files only after its regsvr32 -u has returned.
+                Assert.True(WaitUntil(() => new[] { "System32", "SysWOW64" }.All(system => !File.Exists(Path.Combine(dir, "Windows", system, "zkemkeeper.dll"))), 30));
             });
             Assert.Empty(left);
         }
