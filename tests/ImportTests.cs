@@ -63,16 +63,17 @@ namespace dalveRa.Tests
                             // button) it restores it once more.
                             Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Minimized, 5), "started minimised");
                             Assert.False(form.ShowInTaskbar);
-                            var click = typeof(frmImport).GetMethod("notifyIcon1_MouseClick", Private);
-                            click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            var trayClick = typeof(frmImport).GetMethod("notifyIcon1_MouseClick", Private);
+                            Action click = () => trayClick.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            click();
                             Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Normal), "restored");
-                            click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            click();
                             Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Minimized), "minimised again");
-                            click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            click();
                             Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Normal), "restored again");
                             IconifyFromWindowManager(form);
                             Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Minimized), "minimised by the window manager");
-                            click.Invoke(form, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                            click();
                             Assert.True(PumpUntil(() => form.WindowState == FormWindowState.Normal), "restored after the window manager's minimise");
                             Assert.False(form.ShowInTaskbar);
                         },
