@@ -624,12 +624,20 @@ namespace dalveRa.Tests
             box.Checked = true;
 
             Assert.All(grid.Rows.Cast<DataGridViewRow>(), row => Assert.Equal(true, row.Cells["Select"].Value));
+
+            // A second header checkbox sits on its own column and leaves the first one's rows alone.
+            grid.Columns.Add(new DataGridViewCheckBoxColumn { Name = "Export" });
+            var export = GridHelper.CreateCheckBoxInHeader(grid.Columns["Export"]);
+            Assert.True(export.Left >= grid.GetCellDisplayRectangle(2, -1, true).Left);
+            box.Checked = false;
+            Assert.All(grid.Rows.Cast<DataGridViewRow>(), row => Assert.Equal(false, row.Cells["Select"].Value));
+            Assert.All(grid.Rows.Cast<DataGridViewRow>(), row => Assert.Null(row.Cells["Export"].Value));
         }
 
         [Fact]
-        public void TextBoxEx_ShowsItsMessageWhenTheTextMatches()
+        public void TextBoxEx_ShowsItsMessageWhenTheTextDoesNotMatch()
         {
-            var box = new TextBoxEx { Expression = "[^0-9]", ValidationMessage = "Only digits, please." };
+            var box = new TextBoxEx { Expression = "^[0-9]*$", ValidationMessage = "Only digits, please." };
 
             Assert.Empty(Answering(() => box.Text = "123"));
             Assert.Equal(new[] { "Only digits, please." }, Answering(() => box.Text = "12a"));

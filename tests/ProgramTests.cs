@@ -233,6 +233,7 @@ namespace dalveRa.Tests
                 Assert.Equal("ZKTeko-Color Display", device.DeviceType);
                 Assert.Equal("4370", device.Port);
                 Assert.Equal("Warehouse", device.Location);
+                Assert.Equal("2", Assert.Single(saved.BranchId));
                 var scheduled = Get<System.Windows.Forms.Timer>(main, "autoAttendanceImport");
                 Assert.True(scheduled.Enabled);
                 Assert.Equal(30 * 60000, scheduled.Interval);
@@ -318,6 +319,14 @@ namespace dalveRa.Tests
                 Assert.Equal("2 hour", Get<ComboBox>(again, "ddlOnlineImportInterval").SelectedItem);
                 Assert.Equal("250", Get<TextBox>(again, "txtImportRecords").Text);
                 Assert.Equal("acme", Get<ReadWriteSetupOnline>(again, "Online_readWriteSetup").dbConnector.DomainName);
+
+                // A device added afterwards keeps the saved interval and record count.
+                SetText(again, "txtDomainName", "acme");
+                Get<ComboBox>(again, "ddlDeviceType").SelectedItem = "Hysoon";
+                SetText(again, "txtIPAddres", "127.0.0.1");
+                Assert.Equal(new[] { "Setting saved" }, Answering(() => Click(again, "saveSetting")));
+                var saved = new ReadWriteSetupOnline(OnlineFile).dbConnector;
+                Assert.Equal(new[] { "2 hour", "250" }, new[] { saved.Interval, saved.ImportRecords });
             }
         }
 

@@ -126,9 +126,9 @@ namespace dalveRa
                             };
 
 
-                            // The IP address is treated as unique. When editing, a row that
-                            // already has this IP is accepted only if it is the device being
-                            // edited.
+                            // The IP address is treated as unique. A row that already has this
+                            // IP is accepted only if it is the device being edited, so never for
+                            // a new device.
                             var findDevice = adWorker.FindDeviceByIP(ipAddress);
 
                             if (findDevice == null)
@@ -137,17 +137,19 @@ namespace dalveRa
                             }
                             else
                             {
-                                if (deviceInfo.DeviceID > 0)
+                                if (deviceInfo.DeviceID != findDevice.DeviceID)
                                 {
-                                    if (deviceInfo.DeviceID != findDevice.DeviceID)
-                                    {
-                                        MessageBox.Show("IP Address already exist.");
-                                        return;
-                                    }
+                                    MessageBox.Show("IP Address already exist.");
+                                    return;
                                 }
                             }
                             adWorker.Update(newDevice);
                         }
+                    }
+                    else
+                    {
+                        MessageBox.Show("Couldn't register device.");
+                        return;
                     }
                 }
                 MessageBox.Show("Device has been registered successfully.");

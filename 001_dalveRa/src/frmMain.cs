@@ -113,10 +113,9 @@ namespace dalveRa
                         readWriteSetup.dbConnector.IpAddress.Add(new DeviceIpAddress { IPAddress = txtIPAddres.Text.Trim(), DeviceType = ddlDeviceType.SelectedItem.ToString().Trim(), Port = txtDevicePort.Text.Trim(), Location = ddlBranch.Text, DeviceUsername = "", DevicePassword = "" });
                         readWriteSetup.dbConnector.DeviceType.Add(ddlDeviceType.SelectedItem.ToString().Trim());
                         readWriteSetup.dbConnector.DevicePort.Add(txtDevicePort.Text.Trim());
-                        // The branch is stored by its position in the drop-down, not by
-                        // ValueMember. It therefore depends on the order in which branches were
-                        // bound.
-                        readWriteSetup.dbConnector.BranchId.Add(ddlBranch.SelectedIndex.ToString().Trim());
+                        // The branch is stored by its ValueMember (BRANCH_ID), or by its position
+                        // when the drop-down has no bound branches.
+                        readWriteSetup.dbConnector.BranchId.Add((ddlBranch.SelectedValue ?? ddlBranch.SelectedIndex).ToString().Trim());
                         readWriteSetup.dbConnector.BranchName.Add(ddlBranch.Text.ToString());
                         result = readWriteSetup.WriteSetupToXML($"{Application.StartupPath}\\DataImportSetup.xml");
                         grdSetupList.DataSource = ListToDataTable.DeviceList(readWriteSetup.dbConnector);
@@ -129,20 +128,22 @@ namespace dalveRa
                     }
                     else
                     {
-                        // Online devices go to the online setup file. Each add also resets
-                        // interval, provider and record count to the fixed values below.
+                        // Online devices go to the online setup file. Each add also resets the
+                        // provider, and sets interval and record count when none are saved yet.
                         Online_readWriteSetup.dbConnector.IpAddress.Add(new DeviceIpAddress { IPAddress = txtIPAddres.Text.Trim(), DeviceType = ddlDeviceType.SelectedItem.ToString().Trim(), Port = txtDevicePort.Text.Trim(), Location = ddlBranch.Text, DeviceUsername = "", DevicePassword = "" });
                         Online_readWriteSetup.dbConnector.DeviceType.Add(ddlDeviceType.SelectedItem.ToString().Trim());
                         Online_readWriteSetup.dbConnector.DevicePort.Add(txtDevicePort.Text.Trim());
-                        Online_readWriteSetup.dbConnector.BranchId.Add(ddlBranch.SelectedIndex.ToString());
+                        Online_readWriteSetup.dbConnector.BranchId.Add((ddlBranch.SelectedValue ?? ddlBranch.SelectedIndex).ToString());
                         Online_readWriteSetup.dbConnector.BranchName.Add(ddlBranch.Text.ToString());
-                        // These overwrite whatever btnSaveOnline_Click saved earlier: 30 minutes,
-                        // SQL Server and 500 records.
-                        Online_readWriteSetup.dbConnector.Interval = "30 min";
+                        // What btnSaveOnline_Click saved is kept; otherwise 30 minutes and 500
+                        // records. The provider is always SQL Server.
+                        if (string.IsNullOrEmpty(Online_readWriteSetup.dbConnector.Interval))
+                            Online_readWriteSetup.dbConnector.Interval = "30 min";
                         Online_readWriteSetup.dbConnector.DomainName = txtDomainName.Text.Trim();
                         Online_readWriteSetup.dbConnector.IsOnline = "online";
                         Online_readWriteSetup.dbConnector.DatabaseProvider = "SQL Server";
-                        Online_readWriteSetup.dbConnector.ImportRecords = "500";
+                        if (string.IsNullOrEmpty(Online_readWriteSetup.dbConnector.ImportRecords))
+                            Online_readWriteSetup.dbConnector.ImportRecords = "500";
                         result = Online_readWriteSetup.WriteSetupToXML_Online($"{Application.StartupPath}\\DataImortOnlineSetup.xml");
                         grdSetupList.DataSource = ListToDataTable.DeviceList(Online_readWriteSetup.dbConnector);
                         txtIPAddres.Text = "";
@@ -437,12 +438,16 @@ namespace dalveRa
                 // The 5 s pause keeps the buttons disabled and the log polling alive, so the last
                 // status messages are shown before controls are re-enabled.
                 Thread.Sleep(5000);
-                t1.Stop();
-                // The scheduled import may open again once the manual import has ended.
-                isMainImporterStarted = false;
+                // The timer and the controls belong to the window's thread.
+                Invoke((MethodInvoker)delegate
+                {
+                    t1.Stop();
+                    // The scheduled import may open again once the manual import has ended.
+                    isMainImporterStarted = false;
 
-                btnStartImport.Enabled = true;
-                tabControl1.Enabled = true;
+                    btnStartImport.Enabled = true;
+                    tabControl1.Enabled = true;
+                });
 
             }
 

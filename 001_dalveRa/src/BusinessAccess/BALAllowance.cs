@@ -131,7 +131,7 @@ namespace dalveRa.BusinessAccess {
       SQLiteTransaction tran = null;
       try {
         string sql = @"INSERT OR REPLACE INTO EmployeeAllowance(ID, UserID, AllowanceID, AllowanceAmount) 
-                            VALUES(@ID, @UserID, @AllowanceID, @AllowanceAmount)";
+                            VALUES(COALESCE((SELECT ID FROM EmployeeAllowance WHERE UserID = @UserID AND AllowanceID = @AllowanceID), @ID), @UserID, @AllowanceID, @AllowanceAmount)";
         long id = this.GetNewEmployeeAllowanceID();
         tran = DbContext.BeginTransaction();
         //for selected items
@@ -140,7 +140,8 @@ namespace dalveRa.BusinessAccess {
           if (item.AllowanceID <= 0)
             item.AllowanceID = id++;
           DbContext.ExecuteNonQuery(tran, sql, CommandType.Text, args => {
-            args.Add("@ID", item.AllowanceID);
+            // The user's own row for this allowance keeps its ID; a new row takes the next one.
+            args.Add("@ID", id++);
             args.Add("@UserID", item.UserID);
             args.Add("@AllowanceID", item.AllowanceID);
             args.Add("@AllowanceAmount", item.AllowanceAmount);
@@ -150,8 +151,8 @@ namespace dalveRa.BusinessAccess {
         var lstUnselected = items.Where(o => !o.Selected && o.AllowanceID > 0).ToList();
 
         foreach (var item in lstUnselected) {
-          sql = "DELETE FROM EmployeeAllowance WHERE ID = @ID";
-          DbContext.ExecuteNonQuery(tran, sql, args => args.Add("@ID", item.AllowanceID));
+          sql = "DELETE FROM EmployeeAllowance WHERE UserID = @UserID AND AllowanceID = @AllowanceID";
+          DbContext.ExecuteNonQuery(tran, sql, args => { args.Add("@UserID", item.UserID); args.Add("@AllowanceID", item.AllowanceID); });
         }
         // The inserts and deletes commit together, or none of them apply.
         tran.Commit();

@@ -262,10 +262,10 @@ namespace dalveRa.BusinessAccess
                 // The transaction starts only after the employee, log and holiday lists are
                 // loaded.
                 transaction = DbContext.BeginTransaction();
-                // Whole days between the bounds, possibly fractional; the loop runs while i <=
-                // totalDays, so both end dates are included. For example, 1st to 3rd at midnight
-                // gives 2.0 and days 0, 1 and 2.
-                var totalDays = (to - from).TotalDays;
+                // Whole calendar days between the bounds; the loop runs while i <= totalDays, so
+                // both end dates are included. For example, 1st to 3rd gives 2.0 and days 0, 1
+                // and 2.
+                var totalDays = (to.Date - from.Date).TotalDays;
                 foreach (var employee in employees)
                 {
                     for (int i = 0; i <= totalDays; i++)

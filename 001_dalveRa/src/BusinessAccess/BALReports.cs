@@ -173,14 +173,14 @@ namespace dalveRa.BusinessAccess
                     Absent = o.Where(x=>x.Status == "Absent").Max(x=>(long?)x.Total),
                     WeeklyHoliday = o.Where(x=>x.Status == "Weekly holiday").Max(x=>(long?)x.Total),
                     Holiday = o.Where(x=>x.Status == "Holiday").Max(x=>(long?)x.Total),
-                    Present  = (decimal?)o.Where(x=>statuses.Contains(x.Status)).Max(x=>(long?)x.Total),
+                    Present  = (decimal?)o.Where(x=>statuses.Contains(x.Status)).Sum(x=>(long?)x.Total),
                 }).OrderBy(o => o.UserID)
                 .ToList();
             return summary;
         }
         /// <summary>
-        /// Lists absent days, and also rows whose Adjusted flag equals the adjusted argument,
-        /// whatever their status.
+        /// Lists absent days and, when adjusted is true, also the adjusted rows, whatever their
+        /// status.
         /// </summary>
         public List<AbsentLog> GetAbsentList(long fiscalYearID, int? userID, DateTime? dt, bool adjusted)
         {
@@ -188,7 +188,7 @@ namespace dalveRa.BusinessAccess
                     FiscalYearID , UserID, Name, AttDateTime_ENG, AttDateTime_NPT, Remarks2  
                     FROM VwAttendanceReport
                     WHERE FiscalYearID = @FiscalYearID 
-                    AND (Status = 'Absent' OR Adjusted = @Adjusted)
+                    AND (Status = 'Absent' OR (@Adjusted = 1 AND Adjusted = 1))
                     AND (COALESCE(@UserID, 0) = 0 OR UserID = @UserID) 
                     AND (COALESCE(@AttDateTime_ENG, '') = '' OR AttDateTime_ENG = @AttDateTime_ENG) 
                     ORDER BY UserID ASC",
@@ -356,7 +356,7 @@ namespace dalveRa.BusinessAccess
             var dbResult = DbContext.ExecuteList(@"SELECT 
                 Name, AttDateTime_ENG, Status, 
                     (CASE WHEN CheckedIn IS NOT NULL OR CheckedOut IS NOT NULL THEN 1 ELSE 0 END) AS IsPresent, T1.HalfDayLeave,
-                    T1.DepartmentName
+                    T1.DepartmentName, UserID
                 FROM VwAttendanceReport T1 
                 WHERE FiscalYearID = @FiscalYearID  
                 AND DATE(AttDateTime_ENG) BETWEEN DATE(@DateFrom) AND DATE(@DateTo) 
@@ -380,17 +380,19 @@ namespace dalveRa.BusinessAccess
                         Status = reader.Get<string>(2),
                         IsPresent = reader.Get<long>(3) == 1,
                         HalfDayLeave = reader.Get<bool>(4),
-                        DepartmentName = reader.Get<string>(5)
+                        DepartmentName = reader.Get<string>(5),
+                        UserID = reader.Get<int>(6)
                     };
                     return log;
                 });
 
             var dbList = dbResult.ToList();
 
-            // Rows are grouped by name and department, not by UserID, so two employees with the
-            // same name in the same department share one grid row.
+            // Rows are grouped by employee, so two employees with the same name in the same
+            // department get a grid row each.
             var groupByUsers = dbList.GroupBy(o => new
             {
+                UserID = o.UserID,
                 Name = o.Name,
                 DepartmentName = o.DepartmentName
             }).ToList();
@@ -472,7 +474,7 @@ namespace dalveRa.BusinessAccess
                         (
                             SELECT OT.UserID, SUM(OT.ApprovedMinutes) AS OTMinutes
                             FROM VwApprovedOT OT
-                            WHERE OT.FiscalYearID = @FiscalYearID AND OT.AttDateTime_ENG BETWEEN @DateFrom AND @DateTo
+                            WHERE OT.FiscalYearID = @FiscalYearID AND DATE(OT.AttDateTime_ENG) BETWEEN DATE(@DateFrom) AND DATE(@DateTo)
                             GROUP BY OT.UserID
                         ) OT ON OT.UserID = E.UserID
                         LEFT JOIN
@@ -575,12 +577,14 @@ namespace dalveRa.BusinessAccess
             var dbResult = DbContext.ExecuteList(@"SELECT T1.UserID, T1.WorkingHours, T1.WorkedHours, T1.HalfDayLeave
                 FROM VwAttendanceReport T1
                 WHERE COALESCE(WorkedHours, '') <> ''
+                AND T1.FiscalYearID = @FiscalYearID
                 AND (COALESCE(@DateFrom, '') = '' OR DATE(T1.AttDateTime_ENG) >= DATE(@DateFrom)) 
                 AND (COALESCE(@DateTo, '') = '' OR DATE(T1.AttDateTime_ENG) <= DATE(@DateTo)) 
                 AND (COALESCE(@UserID, 0) = 0 OR T1.UserID = @UserID) 
                 AND (COALESCE(@DepartmentID, 0) = 0 OR T1.DepartmentID = @DepartmentID)",
                 (args) =>
                 {
+                    args.Add("@FiscalYearID", fiscalYearID);
                     args.Add("@DateFrom", dtFrom);
                     args.Add("@DateTo", dtTo);
                     args.Add("@UserID", userID);

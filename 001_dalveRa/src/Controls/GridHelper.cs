@@ -11,18 +11,16 @@ namespace dalveRa.Controls {
     /// <summary>
     /// the column
     /// </summary>
-    private static DataGridViewColumn _column;
+    private DataGridViewColumn _column;
 
     /// <summary>
     /// The column must already be attached to a DataGridView, because the checkbox is added to that
     /// grid's controls.
     /// </summary>
     public static CheckBox CreateCheckBoxInHeader(DataGridViewColumn column) {
-      _column = column;
-      GridHelper helper = new GridHelper();
+      GridHelper helper = new GridHelper { _column = column };
       CheckBox cb = helper.CreateCheckBox(column);
-      // The handler runs on a new helper instance but reads the column from the static field set
-      // above.
+      // The handler runs on the new helper instance, which holds its own column.
       cb.CheckedChanged += new EventHandler(helper.ckBox_CheckedChanged);
       column.DataGridView.Controls.Add(cb);
       return cb;
@@ -33,9 +31,8 @@ namespace dalveRa.Controls {
     /// </summary>
     private CheckBox CreateCheckBox(DataGridViewColumn column) {
       CheckBox cb = new CheckBox();
-      // Column index 0 and row index -1 give the header cell of the grid's first column, whatever
-      // column was passed in.
-      Rectangle rect = column.DataGridView.GetCellDisplayRectangle(0, -1, true);
+      // Row index -1 gives the header cell of the column that was passed in.
+      Rectangle rect = column.DataGridView.GetCellDisplayRectangle(column.Index, -1, true);
       // find the middle of header cell then set position     
       rect.X = rect.Location.X + rect.Width / 4;
       // A quarter of the width and height is added, so a 100x24 header at (0,0) puts the checkbox

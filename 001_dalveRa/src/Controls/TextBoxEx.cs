@@ -29,9 +29,9 @@ namespace dalveRa.Controls {
     protected override void OnTextChanged(EventArgs e) {
       // With no expression set, no check is made.
       if (!string.IsNullOrEmpty(this.Expression)) {
-        // The message is shown whenever the text matches the pattern, on every keystroke that
-        // changes the text.
-        if (Regex.IsMatch(this.Text, this.Expression)) {
+        // The message is shown whenever the text does not match the pattern, on every keystroke
+        // that changes the text.
+        if (!Regex.IsMatch(this.Text, this.Expression)) {
           MessageBox.Show(this.ValidationMessage);
         }
       }
