@@ -137,8 +137,10 @@ namespace dalveRa.Common
         private void SetFullPermissionToInstalledLocation(string dir)
         {
             DirectorySecurity dirSecurity = Directory.GetAccessControl(dir);
-            var rule = new FileSystemAccessRule("Everyone",
-                FileSystemRights.FullControl,
+            // The local users may change the program's files (settings, setup files, database)
+            // but not its permissions or owner.
+            var rule = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
+                FileSystemRights.Modify,
                 InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                 PropagationFlags.None,
                 AccessControlType.Allow
