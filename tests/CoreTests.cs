@@ -40,6 +40,7 @@ namespace dalveRa.Tests
 
             Assert.NotEqual("secret 1", cipher);
             Assert.Equal("secret 1", new Security().Decrypt(cipher));
+            Assert.Equal("Café Zürich", security.Decrypt(security.Encrypt("Café Zürich")));
             Assert.Equal("", security.Decrypt("not base64!"));
         }
 
@@ -271,6 +272,17 @@ namespace dalveRa.Tests
                 Assert.Contains("Data import completed...", AttendanceImporter.Message);
                 importer.StartImport();
                 Assert.Equal(10, OracleRows(oracleFile));
+
+                // A customer table that refuses new rows: the error is logged, not completion.
+                using (var conn = new System.Data.SQLite.SQLiteConnection("Data Source=" + oracleFile))
+                {
+                    conn.Open();
+                    new System.Data.SQLite.SQLiteCommand("CREATE TRIGGER refuse BEFORE INSERT ON EMP_ATT_TEMP BEGIN SELECT RAISE(ABORT, 'no new rows'); END", conn).ExecuteNonQuery();
+                }
+                importer.AllAttendanceList.ForEach(a => a.SignInDateTime = a.SignInDateTime.AddMinutes(1));
+                importer.StartImport();
+                Assert.Contains("no new rows", AttendanceImporter.Message);
+                Assert.Equal(10, OracleRows(oracleFile));
             }
             finally
             {
@@ -295,6 +307,17 @@ namespace dalveRa.Tests
 
                 Assert.Equal(2, service.AttendanceRows("acme"));
                 Assert.Contains("Data import completed...", AttendanceImporter.Message);
+
+                // A domain that the web service does not know: it refuses the last batch, and then
+                // a full batch of 30, and neither is reported as imported.
+                var refused = new AttendanceImporter(new DBConnector { DomainName = "nosuch", IsOnline = "true" }) { AllAttendanceList = importer.AllAttendanceList };
+                refused.SQLServerImport();
+                Assert.Contains("The web service did not import the records.", AttendanceImporter.Message);
+                refused.AllAttendanceList = Enumerable.Range(0, 31).Select(i => new Attendance { EnrollNumber = 100 + i, VerifyMode = 1, SignInDateTime = time.AddMinutes(i), IpAddress = "127.0.0.1" }).ToList();
+                var messages = new List<string>();
+                WatchMessages(() => { refused.SQLServerImport(); return refused; }, messages);
+                Assert.Contains(messages, m => m.Contains("The web service did not import the records."));
+                Assert.DoesNotContain(messages, m => m.Contains("records imported") || m.Contains("Data import completed"));
             }
         }
 

@@ -212,6 +212,7 @@ namespace dalveRa.Core
                                         }
                                         else
                                         {
+                                            WriteLog(string.Format("[{1}] {0}\r\n", ex.Message.ToString(), DateTime.Now));
                                             stopImport = true;
                                         }
                                     }
@@ -230,7 +231,7 @@ namespace dalveRa.Core
                             counter++;
                         }
                         Thread.Sleep(1000);
-                        if (INSERTALL != string.Empty)
+                        if (INSERTALL != string.Empty && !stopImport)
                         {
                             try
                             {
@@ -242,16 +243,19 @@ namespace dalveRa.Core
 
                                 WriteLog(string.Format("[{2}] {0} of {1} records imported...\r\n", counter, this.AllAttendanceList.Count, DateTime.Now));
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                WriteLog(string.Format("[{1}] {0}\r\n", ex.Message.ToString(), DateTime.Now));
+                                stopImport = true;
                             }
                         }
                         Thread.Sleep(1000);
-                        if (counter > 0)
+                        // A stopped import has logged its error and is not reported as complete.
+                        if (counter > 0 && !stopImport)
                         {
                             WriteLog(string.Format("[{0}] Data import completed...\r\n", DateTime.Now));
                         }
-                        else
+                        else if (!stopImport)
                         {
                             WriteLog(string.Format("[{0}] No attendance records found to import...\r\n", DateTime.Now));
                         }
@@ -316,6 +320,8 @@ namespace dalveRa.Core
                                         if (result == "true")
                                         {
                                             bool retVal = ws.ExecuteQuery("YOUR_SERVICE_KEY", this.DomainName, INSERTALL);
+                                            if (!retVal)
+                                                throw new Exception("The web service did not import the records.");
                                             break;
                                         }
                                         else
@@ -349,6 +355,7 @@ namespace dalveRa.Core
                                 }
                                 else
                                 {
+                                    WriteLog(string.Format("[{1}] {0}\r\n", ex.Message.ToString(), DateTime.Now));
                                     stopImport = true;
                                 }
                             }
@@ -372,28 +379,33 @@ namespace dalveRa.Core
                 }
 
                 Thread.Sleep(1000);
-                if (INSERTALL != string.Empty)
+                if (INSERTALL != string.Empty && !stopImport)
                 {
                     try
                     {
                         if (_dbConnector.IsOnline == "true")
                         {
                             bool retVal = ws.ExecuteQuery("YOUR_SERVICE_KEY", this.DomainName, INSERTALL);
+                            if (!retVal)
+                                throw new Exception("The web service did not import the records.");
                         }
                         else
                             SqlHelper.ExecuteScalar(_dbConnector.connectionstring, CommandType.Text, INSERTALL);
                         WriteLog(string.Format("[{2}] {0} of {1} records imported...\r\n", counter, this.AllAttendanceList.Count, DateTime.Now));
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        WriteLog(string.Format("[{1}] {0}\r\n", ex.Message.ToString(), DateTime.Now));
+                        stopImport = true;
                     }
                 }
                 Thread.Sleep(1000);
-                if (counter > 0)
+                // A stopped import has logged its error and is not reported as complete.
+                if (counter > 0 && !stopImport)
                 {
                     WriteLog(string.Format("[{0}] Data import completed...\r\n", DateTime.Now));
                 }
-                else
+                else if (!stopImport)
                 {
                     WriteLog(string.Format("[{0}] No attendance records found to import...\r\n", DateTime.Now));
                 }

@@ -25,8 +25,7 @@ namespace dalveRa.Core
 
                     cmd.Connection.Open();
                     IsOk = true;
-                    // The shared flag is only ever set here, never cleared on failure, so an
-                    // earlier success stays visible after a later failed check.
+                    // The shared flag follows the latest check: set here, cleared on failure.
                     LoginHelper.IsDatabaseOk = true;
                 }
                 catch (Exception ex)
@@ -34,6 +33,7 @@ namespace dalveRa.Core
                     // A failed check stops auto import and leaves the error text in the importer's
                     // message instead of throwing.
                     LoginHelper.IsAutoImportStarted = false;
+                    LoginHelper.IsDatabaseOk = false;
                     AttendanceImporter.Message = ex.Message.ToString();
                 }
                 finally
@@ -59,6 +59,7 @@ namespace dalveRa.Core
                 catch (Exception ex)
                 {
                     LoginHelper.IsAutoImportStarted = false;
+                    LoginHelper.IsDatabaseOk = false;
                     AttendanceImporter.Message = ex.Message.ToString();
                 }
                 finally

@@ -78,7 +78,7 @@ namespace dalveRa.Core
             CryptoStream cstream = null;
             try
             {
-                byte[] text = Encoding.ASCII.GetBytes(Text);
+                byte[] text = Encoding.UTF8.GetBytes(Text);
                 MemoryStream stream = new MemoryStream(1024);
 
                 myrijManaged.Key = keyByte;

@@ -14,10 +14,6 @@ namespace dalveRa.Core
         /// directory.
         /// </summary>
         static string setupFile = AppDomain.CurrentDomain.BaseDirectory.ToString() + "Setup.xml";
-        /// <summary>
-        /// With no resolver, external DTDs and entities are not fetched during Load.
-        /// </summary>
-        static XmlDocument xmlSetup = new XmlDocument { XmlResolver = null };
 
         #endregion
 
@@ -33,6 +29,9 @@ namespace dalveRa.Core
             try
             {
                 // The file is reloaded on every call, so edits show up without a restart.
+                // Each call loads its own document, so calls on several threads do not share one.
+                // With no resolver, external DTDs and entities are not fetched during Load.
+                var xmlSetup = new XmlDocument { XmlResolver = null };
                 xmlSetup.Load(setupFile);
 
                 // Lists are chosen by position under <Setup>: the first child holds providers, the
@@ -62,6 +61,7 @@ namespace dalveRa.Core
             var importIntervals = new List<string>();
             try
             {
+                var xmlSetup = new XmlDocument { XmlResolver = null };
                 xmlSetup.Load(setupFile);
 
                 for (int i = 0; i < xmlSetup["Setup"].ChildNodes[1].ChildNodes.Count; i++)
@@ -87,6 +87,7 @@ namespace dalveRa.Core
 
             try
             {
+                var xmlSetup = new XmlDocument { XmlResolver = null };
                 xmlSetup.Load(setupFile);
 
                 for (int i = 0; i < xmlSetup["Setup"].ChildNodes[2].ChildNodes.Count; i++)
