@@ -91,6 +91,23 @@ namespace dalveRa.Tests
         }
 
         [Fact]
+        public void AnImportThatTheWebServiceRefusesIsLoggedAsAnError()
+        {
+            int zkPort = StandIns.FreePort();
+            using (StandIns.StartWebService("domain|acme|SQLSRV01|acme_db|sa|pw|Online|Acme Ltd\n"))
+            using (StandIns.StartDevice(StandIns.Zk, zkPort, StandIns.Punch(1001, new DateTime(2026, 12, 1, 8, 0, 0), 1, 0)))
+            {
+                WithSetup("nosuch", "1 day", "500", form =>
+                {
+                    var log = form.Controls["txtLog"];
+                    Assert.True(PumpUntil(() => log.Text.Contains("The web service did not import the records.")), log.Text);
+                    Assert.DoesNotContain("Data import completed", log.Text);
+                },
+                new DeviceIpAddress { IPAddress = "127.0.0.1", DeviceType = "ZKTeko-Color Display", Port = zkPort.ToString(), Location = "Head Office" });
+            }
+        }
+
+        [Fact]
         public void ASetupWithoutDomainShowsNoCompanySetupFound()
         {
             var texts = new List<string>();

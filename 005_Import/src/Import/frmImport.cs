@@ -103,7 +103,9 @@ namespace Import
 
                 if (!IsOffline && Url != string.Empty || IsOffline && ComputerName != string.Empty && DataBase != string.Empty && UserId != string.Empty && Password != string.Empty)
                 {
-                    t = new System.Threading.Timer(new TimerCallback(Loop), null, 0, Interval);
+                    // The timer starts only once it is assigned, since Loop's first step uses it.
+                    t = new System.Threading.Timer(new TimerCallback(Loop), null, Timeout.Infinite, Interval);
+                    t.Change(0, Interval);
                 }
                 else
                     MessageBox.Show("No Company setup found.Please setup the company details.....");
@@ -343,7 +345,8 @@ namespace Import
                                     if(UseWebService)
                                     {
                                         Import.ServiceReference1.WebServiceSoapClient obj = new ServiceReference1.WebServiceSoapClient();
-                                        obj.ExecuteQuery("VALIDATION_CODE_PLACEHOLDER", Url, sqls);
+                                        if (!obj.ExecuteQuery("VALIDATION_CODE_PLACEHOLDER", Url, sqls))
+                                            throw new Exception("The web service did not import the records.");
                                     }
                                     else
                                         SqlHelper.ExecuteNonQuery(Helper.GetDatabaseInformation(Url), CommandType.Text, sqls);                                    
@@ -393,7 +396,8 @@ namespace Import
                             if (UseWebService)
                             {
                                 Import.ServiceReference1.WebServiceSoapClient obj = new ServiceReference1.WebServiceSoapClient();
-                                obj.ExecuteQuery("VALIDATION_CODE_PLACEHOLDER", Url, sqls);
+                                if (!obj.ExecuteQuery("VALIDATION_CODE_PLACEHOLDER", Url, sqls))
+                                    throw new Exception("The web service did not import the records.");
                             }
                             else
                             {
@@ -425,12 +429,14 @@ namespace Import
                 if (errorMessage == string.Empty && attendanceTotal.Count > 0)
                     WriteLog(string.Format("[{0}] Data import completed.....\r\n", DateTime.Now));
                 else
-                    WriteLog(string.Format(errorMessage));
+                    WriteLog(errorMessage);
                 WriteLog("\r\n");
             }
             catch (Exception ex)
             {
                 WriteLog(string.Format("[{1}] Error: {0}\r\n{2}\r\n{3}\r\n", ex.Message, DateTime.Now, ex.StackTrace, ex.TargetSite));
+                // The next import is still scheduled after a failed one.
+                t.Change(Interval, Interval);
             }
 
         }
