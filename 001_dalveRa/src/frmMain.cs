@@ -438,16 +438,20 @@ namespace dalveRa
                 // The 5 s pause keeps the buttons disabled and the log polling alive, so the last
                 // status messages are shown before controls are re-enabled.
                 Thread.Sleep(5000);
-                // The timer and the controls belong to the window's thread.
-                Invoke((MethodInvoker)delegate
+                // The timer and the controls belong to the window's thread; a window closed
+                // meanwhile has none left to give back.
+                if (IsHandleCreated)
                 {
-                    t1.Stop();
-                    // The scheduled import may open again once the manual import has ended.
-                    isMainImporterStarted = false;
+                    Invoke((MethodInvoker)delegate
+                    {
+                        t1.Stop();
+                        // The scheduled import may open again once the manual import has ended.
+                        isMainImporterStarted = false;
 
-                    btnStartImport.Enabled = true;
-                    tabControl1.Enabled = true;
-                });
+                        btnStartImport.Enabled = true;
+                        tabControl1.Enabled = true;
+                    });
+                }
 
             }
 
