@@ -73,6 +73,15 @@ namespace WebServiceStub
             {
                 reply.Headers.Clear();
             }
+            if (reply != null)
+            {
+                // Mono's listener drops a kept-alive connection after 15 s idle, while clients
+                // keep it for up to 100 s and may send their next call on it; each reply therefore
+                // closes its connection.
+                var http = new HttpResponseMessageProperty();
+                http.Headers[System.Net.HttpResponseHeader.Connection] = "close";
+                reply.Properties[HttpResponseMessageProperty.Name] = http;
+            }
         }
     }
 }
