@@ -429,9 +429,9 @@ namespace dalveRa
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                AttendanceImporter.WriteLog(string.Format("[{1}] {0}\r\n", ex.Message, DateTime.Now));
             }
             finally
             {
