@@ -13,7 +13,7 @@ using Xunit;
 namespace dalveRa.Tests
 {
     /// <summary>
-    /// dalveRa.Core's jobs (issue 5), each through Core's own public calls.
+    /// What dalveRa.Core does, each part through Core's own public calls.
     /// </summary>
     public class CoreTests : IDisposable
     {

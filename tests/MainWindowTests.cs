@@ -17,7 +17,7 @@ using static dalveRa.Tests.FormDriver;
 namespace dalveRa.Tests
 {
     /// <summary>
-    /// Issue 7's jobs of dalveRa.exe, started where a user starts them: the main window's import,
+    /// What dalveRa.exe does, started where a user starts it: the main window's import,
     /// scheduled import, DLL registration, Ctrl+Shift+S, activation code and database panels, and
     /// FrmAddDevice, BALDevice, FrmBackup and the controls.
     /// </summary>

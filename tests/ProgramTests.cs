@@ -18,7 +18,7 @@ using static dalveRa.Tests.FormDriver;
 namespace dalveRa.Tests
 {
     /// <summary>
-    /// Issue 6's jobs of dalveRa.exe: the licence and activation dialog, the login, the main window
+    /// dalveRa.exe from its start: the licence and activation dialog, the login, the main window
     /// after login, adding and deleting a device, saving the online settings, and the installer.
     /// The tests start behind the licence (FrmActivation, FrmLogin or frmMain built directly).
     /// </summary>
