@@ -197,9 +197,9 @@ namespace dalveRa
                 return false;
             }
 
-            int num;
+            int port;
             // int.TryParse allows leading and trailing spaces, so " 4370 " passes.
-            if (!int.TryParse(portNo, out num))
+            if (!int.TryParse(portNo, out port))
             {
                 error = "Please enter numeric value in Port No.";
                 return false;
