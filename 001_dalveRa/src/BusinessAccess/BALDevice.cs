@@ -94,28 +94,28 @@ namespace dalveRa.BusinessAccess
             {
                 ShortDatePattern = "yyyy/MM/dd"
             };
-            int len = 0;
+            int start = 0;
             // Scans for CR LF pairs; each pair ends one record, and bytes after the last CR LF are
             // never parsed. Stops at length - 1 so bytes[i + 1] stays in range.
-            for (int i = len; i < length - 1; i++)
+            for (int i = start; i < length - 1; i++)
             {
                 if (bytes[i] == 13 && bytes[i + 1] == 10)
                 {
                     // Line length includes the CR LF. Example: a record starting at offset 0 with
                     // CR at 40 gives 40 + 1 + 1 - 0 = 42 bytes.
-                    int lineLength = (i + 1) + 1 - len;
-                    byte[] destinationArray = new byte[lineLength];
-                    Array.Copy(bytes, len, destinationArray, 0, lineLength);
+                    int lineLength = (i + 1) + 1 - start;
+                    byte[] line = new byte[lineLength];
+                    Array.Copy(bytes, start, line, 0, lineLength);
                     // The out values are reused across records through ref, so a field the parser
                     // leaves unset keeps the previous line's value.
-                    uDisk.GetAttLogFromDat(destinationArray, lineLength, ref userId, ref verifyTime, ref deviceId, ref inOutMode, ref verifyMode, ref datetime);
+                    uDisk.GetAttLogFromDat(line, lineLength, ref userId, ref verifyTime, ref deviceId, ref inOutMode, ref verifyMode, ref datetime);
                     // Convert.ToInt32 returns 0 for a null string but throws on non-numeric text,
                     // and one bad line aborts the whole file.
                     AttendanceLog log = new AttendanceLog(){DeviceID = Convert.ToInt32(deviceId), EnrollmentNo = Convert.ToInt32(userId), VerifyMode = Convert.ToInt32(verifyMode), InOutMode = Convert.ToInt32(inOutMode), AttDateTime = DateTime.Parse(verifyTime, dateTimeFormat)};
                     atts.Add(log);
                     // Moves the start of the next record past this one's CR LF, so the next copy
                     // begins right after it.
-                    len = len + lineLength;
+                    start = start + lineLength;
                 }
             }
             return atts;
