@@ -116,7 +116,7 @@ namespace dalveRa
                         // The branch is stored by its ValueMember (BRANCH_ID), or by its position
                         // when the drop-down has no bound branches.
                         readWriteSetup.dbConnector.BranchId.Add((ddlBranch.SelectedValue ?? ddlBranch.SelectedIndex).ToString().Trim());
-                        readWriteSetup.dbConnector.BranchName.Add(ddlBranch.Text.ToString());
+                        readWriteSetup.dbConnector.BranchName.Add(ddlBranch.Text);
                         result = readWriteSetup.WriteSetupToXML($"{Application.StartupPath}\\DataImportSetup.xml");
                         grdSetupList.DataSource = ListToDataTable.DeviceList(readWriteSetup.dbConnector);
                         txtIPAddres.Text = "";
@@ -134,7 +134,7 @@ namespace dalveRa
                         Online_readWriteSetup.dbConnector.DeviceType.Add(ddlDeviceType.SelectedItem.ToString().Trim());
                         Online_readWriteSetup.dbConnector.DevicePort.Add(txtDevicePort.Text.Trim());
                         Online_readWriteSetup.dbConnector.BranchId.Add((ddlBranch.SelectedValue ?? ddlBranch.SelectedIndex).ToString());
-                        Online_readWriteSetup.dbConnector.BranchName.Add(ddlBranch.Text.ToString());
+                        Online_readWriteSetup.dbConnector.BranchName.Add(ddlBranch.Text);
                         // What btnSaveOnline_Click saved is kept; otherwise 30 minutes and 500
                         // records. The provider is always SQL Server.
                         if (string.IsNullOrEmpty(Online_readWriteSetup.dbConnector.Interval))
@@ -504,7 +504,7 @@ namespace dalveRa
                 }
                 catch (Exception ex)
                 {
-                    rtbLog.Text += ex.Message.ToString() + "\r\n";
+                    rtbLog.Text += ex.Message + "\r\n";
                 }
 
             }
@@ -557,7 +557,7 @@ namespace dalveRa
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message.ToString());
+                        MessageBox.Show(ex.Message);
                     }
 
                 }
@@ -578,7 +578,7 @@ namespace dalveRa
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message.ToString());
+                        MessageBox.Show(ex.Message);
                     }
                 }
             }
@@ -645,7 +645,7 @@ namespace dalveRa
                 file.Close();
             }
 
-            string file_text = File.ReadAllText(filePath).ToString();
+            string file_text = File.ReadAllText(filePath);
             if (file_text.Length > 0)
             {
                 file_text = new Security().Decrypt(file_text);
@@ -831,7 +831,7 @@ namespace dalveRa
                         Online_readWriteSetup.dbConnector.DomainName = txtDomainName.Text.Trim();
                         Online_readWriteSetup.dbConnector.IsOnline = "online";
                         Online_readWriteSetup.dbConnector.DatabaseProvider = "SQL Server";
-                        Online_readWriteSetup.dbConnector.ImportRecords = (txtImportRecords.Text.Trim()).ToString();
+                        Online_readWriteSetup.dbConnector.ImportRecords = txtImportRecords.Text.Trim();
                     }
                     // The online setup is saved with DatabasePort set to -1.
                     Online_readWriteSetup.dbConnector.DatabasePort = -1;
