@@ -602,11 +602,11 @@ namespace dalveRa
 
         private void btnRegister_Click(object sender, EventArgs e)
         {
-            System.Diagnostics.ProcessStartInfo strCmdText;
-            strCmdText = new System.Diagnostics.ProcessStartInfo();
-            strCmdText.FileName = $@"{AppDomain.CurrentDomain.BaseDirectory}COMRegister.exe";
+            System.Diagnostics.ProcessStartInfo startInfo;
+            startInfo = new System.Diagnostics.ProcessStartInfo();
+            startInfo.FileName = $@"{AppDomain.CurrentDomain.BaseDirectory}COMRegister.exe";
 
-            System.Diagnostics.Process.Start(strCmdText);
+            System.Diagnostics.Process.Start(startInfo);
             // COM.txt keeps the registration state, encrypted: "1" after registering and "0" after
             // unregistering. FirstRunCOMRegister reads it at start.
             File.WriteAllText(filePath, new Security().Encrypt("1"));
@@ -615,10 +615,10 @@ namespace dalveRa
 
         private void btnUnregister_Click(object sender, EventArgs e)
         {
-            System.Diagnostics.ProcessStartInfo strCmdText;
-            strCmdText = new System.Diagnostics.ProcessStartInfo();
-            strCmdText.FileName = $@"{AppDomain.CurrentDomain.BaseDirectory}COMUnregister.exe";
-            System.Diagnostics.Process.Start(strCmdText);
+            System.Diagnostics.ProcessStartInfo startInfo;
+            startInfo = new System.Diagnostics.ProcessStartInfo();
+            startInfo.FileName = $@"{AppDomain.CurrentDomain.BaseDirectory}COMUnregister.exe";
+            System.Diagnostics.Process.Start(startInfo);
             File.WriteAllText(filePath, new Security().Encrypt("0"));
         }
 
@@ -651,19 +651,19 @@ namespace dalveRa
                 file_text = new Security().Decrypt(file_text);
                 if (file_text == "0")
                 {
-                    System.Diagnostics.ProcessStartInfo strCmdText;
-                    strCmdText = new System.Diagnostics.ProcessStartInfo();
-                    strCmdText.FileName = $@"{AppDomain.CurrentDomain.BaseDirectory}COMRegister.exe";
-                    System.Diagnostics.Process.Start(strCmdText);
+                    System.Diagnostics.ProcessStartInfo startInfo;
+                    startInfo = new System.Diagnostics.ProcessStartInfo();
+                    startInfo.FileName = $@"{AppDomain.CurrentDomain.BaseDirectory}COMRegister.exe";
+                    System.Diagnostics.Process.Start(startInfo);
                     File.WriteAllText(filePath, new Security().Encrypt("1"));
                 }
             }
             else
             {
-                System.Diagnostics.ProcessStartInfo strCmdText;
-                strCmdText = new System.Diagnostics.ProcessStartInfo();
-                strCmdText.FileName = $@"{AppDomain.CurrentDomain.BaseDirectory}COMRegister.exe";
-                System.Diagnostics.Process.Start(strCmdText);
+                System.Diagnostics.ProcessStartInfo startInfo;
+                startInfo = new System.Diagnostics.ProcessStartInfo();
+                startInfo.FileName = $@"{AppDomain.CurrentDomain.BaseDirectory}COMRegister.exe";
+                System.Diagnostics.Process.Start(startInfo);
                 File.WriteAllText(filePath, new Security().Encrypt("1"));
             }
 
