@@ -109,14 +109,14 @@ namespace dalveRa.Core
 
         public static Response Login(DeviceInfo struDeviceInfo)
         {
-            string strHTTPLogCmd = struDeviceInfo.strUsername;
-            string strHTTPLogCmdTransaction = struDeviceInfo.strPassword;
+            string strUserName = struDeviceInfo.strUsername;
+            string strPassword = struDeviceInfo.strPassword;
             string strIP = struDeviceInfo.strDeviceIP;
             string strHttpRequestLog = "GET";
             string urlLog = "http://" + strIP + ":" + struDeviceInfo.strHttpPort + "/ISAPI/Security/userCheck";
             string strHttpResponseLog = string.Empty;
             HttpClient httpClient_Login = new HttpClient();
-            int ResultCodeLog = httpClient_Login.HttpRequest(strHTTPLogCmd, strHTTPLogCmdTransaction, urlLog, strHttpRequestLog, ref strHttpResponseLog);
+            int ResultCodeLog = httpClient_Login.HttpRequest(strUserName, strPassword, urlLog, strHttpRequestLog, ref strHttpResponseLog);
             Response response = new Response();
             if (ResultCodeLog == 0)
             {
