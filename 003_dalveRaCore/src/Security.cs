@@ -156,8 +156,8 @@ namespace dalveRa.Core
             byte[] byEncryptPwd = Crypt.fnAESEncrypt(bArrData, bContent);
 
 
-            byte[] DGAVoiceEncrypt = tempArray.Concat(byEncryptPwd).ToArray();
-            byte[] bArrPassword = Crypt.converByteArrayToCharArray(DGAVoiceEncrypt, DGAVoiceEncrypt.Length);
+            byte[] byEncryptChallengeAndPwd = tempArray.Concat(byEncryptPwd).ToArray();
+            byte[] bArrPassword = Crypt.converByteArrayToCharArray(byEncryptChallengeAndPwd, byEncryptChallengeAndPwd.Length);
             string strPassword = Convert.ToBase64String(bArrPassword);
 
             XmlDocument request_xmlDoc = new XmlDocument();
