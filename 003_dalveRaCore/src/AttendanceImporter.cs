@@ -139,19 +139,19 @@ namespace dalveRa.Core
                             Thread.Sleep(50);
                             int type = item.VerifyMode;
                             int wstype = item.InOutMode;
-                            string ser = "";
+                            string attFlag = "";
 
                             if (type == 1 && wstype == 0)
                             {
-                                ser = "I";
+                                attFlag = "I";
                             }
                             else if (type == 0 && wstype == 1)
                             {
-                                ser = "I";
+                                attFlag = "I";
                             }
                             else if (type == 1 && wstype == 1)
                             {
-                                ser = "O";
+                                attFlag = "O";
                             }
 
                             string Checkdata = @"SELECT DISTINCT EMP_CD FROM EMP_ATT_TEMP WHERE EMP_CD= :empCd and ATT_DATE = :attDate and ATT_TIME= :attTime AND ATT_FLAG= :attFlag";
@@ -160,7 +160,7 @@ namespace dalveRa.Core
                             cmd.Parameters.Add("empCd", item.EnrollNumber.ToString());
                             cmd.Parameters.Add("attDate", item.SignInDateTime.ToString("yyyy-MM-dd"));
                             cmd.Parameters.Add("attTime", item.SignInDateTime.ToString("HH:mm:ss"));
-                            cmd.Parameters.Add("attFlag", ser);
+                            cmd.Parameters.Add("attFlag", attFlag);
                             OracleDataAdapter da = new OracleDataAdapter(cmd);
                             System.Data.DataSet ds = new DataSet();
                             da.Fill(ds);
@@ -173,7 +173,7 @@ namespace dalveRa.Core
                             else
                             {
                                 INSERTALL += string.Format(bulkInsertCommandString, item.EnrollNumber, item.SignInDateTime.ToString("yyyy-MM-dd"),
-                             item.SignInDateTime.ToString("HH:mm:ss"), item.IpAddress, ser);
+                             item.SignInDateTime.ToString("HH:mm:ss"), item.IpAddress, attFlag);
 
                                 counterLimitation++;
 
@@ -776,14 +776,14 @@ namespace dalveRa.Core
                                 {
                                     try
                                     {
-                                        string[] a = tempdata.Split(' ');
+                                        string[] dateAndTime = tempdata.Split(' ');
                                         Attendance attendance = new Attendance();
                                         attendance.DeviceId = i + 1;
                                         attendance.EnrollNumber = dwEnrollNumber;
                                         attendance.VerifyMode = dwVerifyMode;
                                         attendance.InOutMode = dwInOutMode;
-                                        attendance.SignInDate = Convert.ToDateTime(a[0]).ToString("MM/dd/yyyy");
-                                        attendance.SignInTime = a[1];
+                                        attendance.SignInDate = Convert.ToDateTime(dateAndTime[0]).ToString("MM/dd/yyyy");
+                                        attendance.SignInTime = dateAndTime[1];
                                         attendance.SignInDateTime = Convert.ToDateTime(attendance.SignInDate + " " + attendance.SignInTime);
                                         attendance.IpAddress = this.IpAddress[i].IPAddress;
                                         data.Add(attendance);
