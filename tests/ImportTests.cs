@@ -151,7 +151,7 @@ namespace dalveRa.Tests
             }
             finally
             {
-                var timer = (System.Threading.Timer)typeof(frmImport).GetField("t", Private).GetValue(null);
+                var timer = (System.Threading.Timer)typeof(frmImport).GetField("timer", Private).GetValue(null);
                 if (timer != null)
                 {
                     timer.Dispose();

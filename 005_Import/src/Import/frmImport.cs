@@ -16,7 +16,7 @@ namespace Import
     {
         private static string Url = string.Empty;
         private static int Interval = 0;
-        private static System.Threading.Timer t;
+        private static System.Threading.Timer timer;
         private static bool IsOffline = false;
         private static string ImportRecords = "500";
         private static string ComputerName = string.Empty;
@@ -104,8 +104,8 @@ namespace Import
                 if (!IsOffline && Url != string.Empty || IsOffline && ComputerName != string.Empty && DataBase != string.Empty && UserId != string.Empty && Password != string.Empty)
                 {
                     // The timer starts only once it is assigned, since Loop's first step uses it.
-                    t = new System.Threading.Timer(new TimerCallback(Loop), null, Timeout.Infinite, Interval);
-                    t.Change(0, Interval);
+                    timer = new System.Threading.Timer(new TimerCallback(Loop), null, Timeout.Infinite, Interval);
+                    timer.Change(0, Interval);
                 }
                 else
                     MessageBox.Show("No Company setup found.Please setup the company details.....");
@@ -118,7 +118,7 @@ namespace Import
 
         private void Loop(Object state)
         {
-            t.Change(-1, -1);
+            timer.Change(-1, -1);
 
             try
             {
@@ -424,7 +424,7 @@ namespace Import
                         WriteLog(string.Format("[{1}] Error: {0} {2}\r\n", ex.Message, DateTime.Now, ex.StackTrace));
                 }
 
-                t.Change(Interval, Interval);
+                timer.Change(Interval, Interval);
 
                 if (errorMessage == string.Empty && attendanceTotal.Count > 0)
                     WriteLog(string.Format("[{0}] Data import completed.....\r\n", DateTime.Now));
@@ -436,7 +436,7 @@ namespace Import
             {
                 WriteLog(string.Format("[{1}] Error: {0}\r\n{2}\r\n{3}\r\n", ex.Message, DateTime.Now, ex.StackTrace, ex.TargetSite));
                 // The next import is still scheduled after a failed one.
-                t.Change(Interval, Interval);
+                timer.Change(Interval, Interval);
             }
 
         }
