@@ -118,7 +118,7 @@ namespace Import
 
         private void Loop(Object state)
         {
-            timer.Change(-1, -1);
+            timer.Change(Timeout.Infinite, Timeout.Infinite);
 
             try
             {
