@@ -344,8 +344,8 @@ namespace Import
                                 {
                                     if(UseWebService)
                                     {
-                                        Import.ServiceReference1.WebServiceSoapClient obj = new ServiceReference1.WebServiceSoapClient();
-                                        if (!obj.ExecuteQuery("VALIDATION_CODE_PLACEHOLDER", Url, sqls))
+                                        Import.ServiceReference1.WebServiceSoapClient client = new ServiceReference1.WebServiceSoapClient();
+                                        if (!client.ExecuteQuery("VALIDATION_CODE_PLACEHOLDER", Url, sqls))
                                             throw new Exception("The web service did not import the records.");
                                     }
                                     else
@@ -395,8 +395,8 @@ namespace Import
                         {
                             if (UseWebService)
                             {
-                                Import.ServiceReference1.WebServiceSoapClient obj = new ServiceReference1.WebServiceSoapClient();
-                                if (!obj.ExecuteQuery("VALIDATION_CODE_PLACEHOLDER", Url, sqls))
+                                Import.ServiceReference1.WebServiceSoapClient client = new ServiceReference1.WebServiceSoapClient();
+                                if (!client.ExecuteQuery("VALIDATION_CODE_PLACEHOLDER", Url, sqls))
                                     throw new Exception("The web service did not import the records.");
                             }
                             else
