@@ -330,7 +330,7 @@ namespace Import
                     string sqls = string.Empty;
                     int count = 0;
                     int idx = 0;
-                    int count1 = 0;
+                    int timeoutRetries = 0;
                     foreach(Attendance m in attendanceTotal)
                     {
                         sqls += string.Format(sql, m.DeviceId, m.EnrollNumber, m.VerifyMode, m.InOutMode, m.SignInDateTime.ToString("MM/dd/yyyy"), 
@@ -351,15 +351,15 @@ namespace Import
                                     else
                                         SqlHelper.ExecuteNonQuery(Helper.GetDatabaseInformation(Url), CommandType.Text, sqls);                                    
                                     WriteLog(string.Format("[{2}] {0} of {1} records imported...\r\n", idx + 1, attendanceTotal.Count, DateTime.Now));
-                                    count1 = 0;
+                                    timeoutRetries = 0;
                                     break;
                                 }
                                 catch (Exception ex)
                                 {
                                         if (ex.Message.Contains("Timeout expired"))
                                         {
-                                            count1++;
-                                            if (count1 > 5)                                             
+                                            timeoutRetries++;
+                                            if (timeoutRetries > 5)                                             
                                             {
                                                 errorMessage = string.Format("[{1}] Error: {0}\r\n{2}\r\n{3}\r\n", ex.Message, DateTime.Now, ex.StackTrace, ex.TargetSite);
                                                 break;
