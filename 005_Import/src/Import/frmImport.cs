@@ -488,26 +488,26 @@ namespace Import
 
                 int val = short.Parse(intervalArray[0]);
 
-                string m = intervalArray[1];
+                string unit = intervalArray[1];
 
-                if (m.Length >= 3)
+                if (unit.Length >= 3)
                 {
-                    m = m.Substring(0, 3);
+                    unit = unit.Substring(0, 3);
                 }
 
-                if (m.ToLower() == "sec")
+                if (unit.ToLower() == "sec")
                 {
                     return val * 1000;
                 }
-                else if (m.ToLower() == "min")
+                else if (unit.ToLower() == "min")
                 {
                     return val * 60 * 1000;
                 }
-                else if (m.ToLower() == "hou")
+                else if (unit.ToLower() == "hou")
                 {
                     return val * 60 * 60 * 1000;
                 }
-                else if (m.ToLower() == "day")
+                else if (unit.ToLower() == "day")
                 {
                     return val * 24 * 60 * 60 * 1000;
                 }                
