@@ -34,28 +34,28 @@ namespace dalveRa.BusinessAccess
                                                               }).FirstOrDefault();
         }
 
-        public void Save(FiscalYear device)
+        public void Save(FiscalYear model)
         {
             string query = @"INSERT INTO FiscalYear(Name, IsDefault, StartDate_ENG, StartDate_NPT) VALUES(@Name, @IsDefault, @StartDate_ENG, @StartDate_NPT)";
             DbContext.ExecuteNonQuery(query, args =>
                 {
-                    args.Add("@Name", device.Name);
-                    args.Add("@IsDefault", device.IsDefault);
-                    args.Add("@StartDate_ENG", device.StartDate_ENG);
-                    args.Add("@StartDate_NPT", device.StartDate_NPT);
+                    args.Add("@Name", model.Name);
+                    args.Add("@IsDefault", model.IsDefault);
+                    args.Add("@StartDate_ENG", model.StartDate_ENG);
+                    args.Add("@StartDate_NPT", model.StartDate_NPT);
                 });
         }
 
-        public void Update(FiscalYear device)
+        public void Update(FiscalYear model)
         {
             string query = @"UPDATE FiscalYear SET Name = @Name, IsDefault = @IsDefault, StartDate_ENG = @StartDate_ENG, StartDate_NPT = @StartDate_NPT WHERE ID = @ID";
             DbContext.ExecuteNonQuery(query, args =>
                 {
-                    args.Add("@Name", device.Name);
-                    args.Add("@IsDefault", device.IsDefault);
-                    args.Add("@StartDate_ENG", device.StartDate_ENG);
-                    args.Add("@StartDate_NPT", device.StartDate_NPT);
-                    args.Add("@ID", device.ID);
+                    args.Add("@Name", model.Name);
+                    args.Add("@IsDefault", model.IsDefault);
+                    args.Add("@StartDate_ENG", model.StartDate_ENG);
+                    args.Add("@StartDate_NPT", model.StartDate_NPT);
+                    args.Add("@ID", model.ID);
                 });
         }
 
