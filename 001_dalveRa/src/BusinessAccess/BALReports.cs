@@ -289,16 +289,16 @@ namespace dalveRa.BusinessAccess
                 if (weekend == null) return 0;
                 // For example, the 1st to the 7th gives 6.0 here, and the loop checks 7 days.
                 double days = (dtTo - dtFrom).TotalDays;
-                long weekends2 = 0;
+                long weekendDays = 0;
                 for (int i = 0; i <= days; i++)
                 {
                     // DayOfWeek.ToString() gives English names such as "Saturday", so weekend Name
                     // values must be stored in the same form to match.
                     string day = dtFrom.AddDays(i).DayOfWeek.ToString();
                     if (weekend.Weekends.Contains(day))
-                        weekends2++;
+                        weekendDays++;
                 }
-                return weekends2;
+                return weekendDays;
             };
             var summary = dbList.GroupBy(o => new
             {
