@@ -148,7 +148,7 @@ namespace dalveRa.BusinessAccess
             {
                     var first = o.FirstOrDefault();
 
-                    var obj = new DeviceUser { UserID = o.Key, Name = first.Name, Password = first.Password, Privilege = first.Privilege ?? 0,
+                    var deviceUser = new DeviceUser { UserID = o.Key, Name = first.Name, Password = first.Password, Privilege = first.Privilege ?? 0,
                                                 Enabled = first.Enabled ?? true,
                                                 Fingers = o.Where(x => x.HasFingers == 1).Select(x => new UserFinger
                                                 {
@@ -158,7 +158,7 @@ namespace dalveRa.BusinessAccess
                                                     TplLength = x.TplLength ?? 0
                                                 }).ToList()
                                                };
-                    return obj;
+                    return deviceUser;
             }); ;
 
             return users.ToList();
