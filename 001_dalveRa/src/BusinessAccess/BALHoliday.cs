@@ -31,7 +31,7 @@ namespace dalveRa.BusinessAccess
                 },
                 reader =>
                 {
-                    var a = new Holiday
+                    var holiday = new Holiday
                     {
                         ID = reader.Get<long>(0),
                         Name =  reader.Get<string>(1),
@@ -46,9 +46,9 @@ namespace dalveRa.BusinessAccess
                     {
                         // Example: a Date_ENG of 2014-04-14 becomes "14/04/2014", overwriting
                         // whatever Date_NPT held.
-                        a.Date_NPT = a.Date_ENG.ToString("dd/MM/yyyy");
+                        holiday.Date_NPT = holiday.Date_ENG.ToString("dd/MM/yyyy");
                     }
-                    return a;
+                    return holiday;
                 });
 
             return list.ToList();
@@ -71,7 +71,7 @@ namespace dalveRa.BusinessAccess
                 },
                 reader =>
                 {
-                    var a = new Holiday
+                    var holiday = new Holiday
                     {
                         ID = reader.Get<long>(0),
                         Name = reader.Get<string>(1),
@@ -82,9 +82,9 @@ namespace dalveRa.BusinessAccess
                     };
                     if (!Core.Utility.IsNepEnv)
                     {
-                        a.Date_NPT = a.Date_ENG.ToString("dd/MM/yyyy");
+                        holiday.Date_NPT = holiday.Date_ENG.ToString("dd/MM/yyyy");
                     }
-                    return a;
+                    return holiday;
                 });
 
             return list.ToList();
@@ -106,7 +106,7 @@ namespace dalveRa.BusinessAccess
                 },
                 reader =>
                 {
-                    var a = new Holiday
+                    var holiday = new Holiday
                     {
                         ID = reader.Get<long>(0),
                         Name = reader.Get<string>(1),
@@ -117,9 +117,9 @@ namespace dalveRa.BusinessAccess
                     };
                     if (!Core.Utility.IsNepEnv)
                     {
-                        a.Date_NPT = a.Date_ENG.ToString("dd/MM/yyyy");
+                        holiday.Date_NPT = holiday.Date_ENG.ToString("dd/MM/yyyy");
                     }
-                    return a;
+                    return holiday;
                 });
 
             return list.ToList();
