@@ -23,7 +23,7 @@ namespace dalveRa.BusinessAccess
                                 ORDER BY E.EmployeeName";
 
             var list = DbContext.ExecuteList(sql, reader => {
-                var a = new Employee
+                var employee = new Employee
                 {
                     UserID = reader.Get<int>(0),
                     EmployeeID = reader.Get<long>(1),
@@ -43,9 +43,9 @@ namespace dalveRa.BusinessAccess
                 // Gregorian date, e.g. a join date of 2013-07-01 gives "01/07/2013".
                 if (!Core.Utility.IsNepEnv)
                 {
-                    a.JoinDate_NPT = a.JoinDate_ENG.ToString("dd/MM/yyyy");
+                    employee.JoinDate_NPT = employee.JoinDate_ENG.ToString("dd/MM/yyyy");
                 }
-                return a;
+                return employee;
             });
             
             return list.ToList();
@@ -61,7 +61,7 @@ namespace dalveRa.BusinessAccess
             // here and stay unset.
             var list = DbContext.ExecuteList("SELECT UserID, EmployeeID, EmployeeName, JoinDate_ENG, JoinDate_NPT, Photo, Status FROM Employee WHERE Status = 1 AND (IFNULL(@UserID, 0) = 0 OR UserID = @UserID) ORDER BY EmployeeName"
                 , args => args.Add("@UserID", userID), reader => {
-                    var a =  new Employee
+                    var employee =  new Employee
                     {
                         UserID = reader.Get<int>(0),
                         EmployeeID = reader.Get<long>(1),
@@ -73,9 +73,9 @@ namespace dalveRa.BusinessAccess
                     };
                     if (!Core.Utility.IsNepEnv)
                     {
-                        a.JoinDate_NPT = a.JoinDate_ENG.ToString("dd/MM/yyyy");
+                        employee.JoinDate_NPT = employee.JoinDate_ENG.ToString("dd/MM/yyyy");
                     }
-                    return a;
+                    return employee;
                 });
 
             return list.ToList();
@@ -94,7 +94,7 @@ namespace dalveRa.BusinessAccess
                     args.Add("@JoinDate_ENG", joinDate);
                     args.Add("@DeptID", deptID);
                 }, reader => {
-                    var a = new Employee
+                    var employee = new Employee
                     {
                         UserID = reader.Get<int>(0),
                         EmployeeID = reader.Get<long>(1),
@@ -112,9 +112,9 @@ namespace dalveRa.BusinessAccess
                     };
                     if (!Core.Utility.IsNepEnv)
                     {
-                        a.JoinDate_NPT = a.JoinDate_ENG.ToString("dd/MM/yyyy");
+                        employee.JoinDate_NPT = employee.JoinDate_ENG.ToString("dd/MM/yyyy");
                     }
-                    return a;
+                    return employee;
                 });
 
             return list.ToList();
@@ -126,12 +126,12 @@ namespace dalveRa.BusinessAccess
             // nor 0. Only UserID and EmployeeName are filled.
             var list = DbContext.ExecuteList("SELECT UserID, EmployeeName FROM Employee WHERE Status = 1 AND COALESCE(UserID, 0) <> 0"
                 , reader => {
-                    var a = new Employee
+                    var employee = new Employee
                     {
                         UserID = reader.Get<int>(0),
                         EmployeeName = reader.Get<string>(1)
                     };
-                    return a;
+                    return employee;
                 });
 
             return list.ToList();
