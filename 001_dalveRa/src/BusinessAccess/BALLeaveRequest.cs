@@ -19,7 +19,7 @@ namespace dalveRa.BusinessAccess
                             AND (COALESCE(@LeaveFrom, 0) = 0 OR  DATE(T1.LeaveDateFrom_ENG) >= DATE(@LeaveFrom))
                             AND (COALESCE(@LeaveTo, 0) = 0 OR  DATE(T1.LeaveDateTo_ENG) <= DATE(@LeaveTo))
                             ORDER BY T1.EmployeeName ";
-            var attendances = DbContext.ExecuteList(query, args =>
+            var leaveRequests = DbContext.ExecuteList(query, args =>
             {
                 args.Add("@FiscalYearID", fiscalYearID);
                 args.Add("@UserID", userID);
@@ -48,7 +48,7 @@ namespace dalveRa.BusinessAccess
                        }
                        return rp;
                    });
-            return Utility.ToList(attendances);
+            return Utility.ToList(leaveRequests);
         }
 
         public void Save(EmployeeLeave model)
