@@ -1,5 +1,5 @@
 // Part of DeviceStub (see Program.cs): a Hikvision device speaking ISAPI over HTTP, for the
-// project's own client code (003_dalveRaCore/src/HikVision, Security.Login and Security.fnActive):
+// project's own client code (dalveRa.Core/HikVision, Security.Login and Security.fnActive):
 //   GET  /ISAPI/Security/userCheck                     the user check (digest authentication)
 //   POST /ISAPI/AccessControl/AcsEvent?format=json     event search: time range, major 5, minor code, paging
 //   POST /ISAPI/Security/challenge                     activation, step 1: the client's RSA public key (Base64
