@@ -1,5 +1,5 @@
-// DeviceStub stands in for the attendance devices that the importers read (003 AttendanceImporter,
-// 005 frmImport, 001 ZKDevice). It serves one device on a loopback address until it is killed:
+// DeviceStub stands in for the attendance devices that the importers read (AttendanceImporter,
+// frmImport, ZKDevice). It serves one device on a loopback address until it is killed:
 //   mono DeviceStub.exe 127.0.0.1:PORT zk|hysoon|hikvision DATAFILE
 // zk: a ZKTeco device for the zkemkeeper.dll replacement (stubs/zkemkeeper), TCP line protocol;
 // hysoon: a Hysoon device for the FK623Attend replacement (stubs/FK623Attend), TCP line protocol;

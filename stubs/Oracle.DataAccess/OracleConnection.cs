@@ -1,4 +1,4 @@
-// Stands in for Oracle.DataAccess.dll (ODP.NET), the members that 003 AttendanceImporter calls.
+// Stands in for Oracle.DataAccess.dll (ODP.NET), the members that AttendanceImporter calls.
 // There is no Oracle server here: the connection hands on to a SQLite file. The connection
 // string's Data Source names that file (relative to the application's base directory); an empty
 // Data Source is Oracle's default local instance, the file "oracle.sqlite" in that directory.

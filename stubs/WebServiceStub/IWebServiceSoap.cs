@@ -1,6 +1,6 @@
 // Stand-in for the vendor's SOAP web service (WebService.asmx): the contract it answers, that is
 // the operations that the project's clients call and no others. The generated WebServiceSoapClient
-// (003 and 005 ServiceReference1) calls ExecuteQuery_IsValidDomain, GetBranches, ExecuteQuery,
+// (dalveRa.Core's and Import's ServiceReference1) calls ExecuteQuery_IsValidDomain, GetBranches, ExecuteQuery,
 // GetMaxAttendanceDateByDeviceIp, GetMagicplusMaximumDateCompanyWise and
 // GetMagicplusMaximumDateBranchWiseWise; the dalveRa.Core.Webservice.WebService proxy calls
 // CheckServerStatus, ExecuteQuery, GetMaxAttendanceDateByDeviceIpNew, GetConnectionString, Login,

@@ -1,5 +1,5 @@
 // Stands in for zkemkeeper.dll, the ZKTeco SDK's COM object CZKEM: the members the project calls
-// (003 AttendanceImporter, 005 frmImport, 001 ZKDevice). It talks to the ZK device stand-in
+// (AttendanceImporter, frmImport, ZKDevice). It talks to the ZK device stand-in
 // (stubs/DeviceStub, kind "zk") over TCP with a plain line protocol:
 //   "CONNECT zk <comm key>" -> "OK" | "ERR ...";  "SERIAL" / "PLATFORM" -> "OK <text>";
 //   "LOGS" -> "OK <count>" and one line per punch: enroll \t yyyy-MM-dd HH:mm:ss \t verify \t in/out;  "BYE".
