@@ -162,11 +162,7 @@ namespace dalveRa.Core
 
         public dalveRa.Core.DBConnector GetByIndex(int index)
         {
-            dalveRa.Core.DBConnector obj = new dalveRa.Core.DBConnector();
-
- 
-
-            return obj;
+            return new dalveRa.Core.DBConnector();
         }
     }
 }
